@@ -1,0 +1,166 @@
+using AnySerialPort.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AnySerialPort.Parsers
+{
+	/// <summary>
+	/// Splits input text into a Node tree by following a template of literals, fields and nested
+	/// arrays.
+	/// </summary>
+	public class StringParser : CharParser
+	{
+		private IIdentifier ident;
+		
+		public StringParser(string input, string template) : base(input)
+		{
+			TemplateParser parser = new TemplateParser(template);
+			ident = parser.Parse();
+		}
+		
+		public StringParser(string input, IIdentifier template) : base(input)
+		{
+			ident = template;
+		}
+		
+		/// <summary>
+		/// Each pass of the outer loop adds one record node named by its position ("0", "1", ...)
+		/// and matches the template children in turn.
+		/// </summary>
+		private Node Parse(IIdentifier sender, IIdentifier ident)
+		{
+			ArrayIdentifier arrIdent = (ArrayIdentifier)ident;
+			
+			Node root1 = new Node(arrIdent.Name);
+			
+			// The loop stops at the end of input or as soon as a literal fails to match.
+			while (pos < srcLen)
+			{
+				Node node = new Node(root1.Nodes.Count.ToString());
+				root1.Nodes.Add(node);
+				
+				bool flag = false;
+				
+				for (int i = 0; i < arrIdent.Children.Count; i++)
+				{
+					int st = pos;
+					IIdentifier idChild = arrIdent.Children[i];
+					
+					if (idChild is LiteralIdentifier)
+					{
+						LiteralIdentifier lit = (LiteralIdentifier)idChild;
+						
+						if (!Literal(lit.Value))
+							return root1;
+					}
+					
+					else if (idChild is FieldIdentifier)
+					{
+						FieldIdentifier fld = (FieldIdentifier)idChild;
+						
+						string val = "";
+						// This advances i past the literal that follows, so the next iteration
+						// does not match that literal a second time.
+						if ((i = i + 1) < arrIdent.Children.Count) {
+							// A field must be followed by a literal; any other kind of identifier
+							// there throws InvalidCastException.
+							LiteralIdentifier litNext = (LiteralIdentifier)arrIdent.Children[i];
+							
+							if (!Literal(litNext.Value))
+								return root1;
+							
+							// This cuts the field text off before the literal just matched; once
+							// pos has run past the end, only the overrun is subtracted.
+							val = src.Substring(st, pos - st - (pos > srcLen ? pos - srcLen : litNext.Value.Length));
+							
+							if (val.EndsWith(litNext.Value))
+								val = val.Remove(val.Length - litNext.Value.Length);
+						}
+						
+						else {
+							// The last field of the template takes the rest of the input.
+							val = src.Substring(st);
+							pos += val.Length;
+						}
+						
+						// In a nested array, the field is also cut at the first literal that
+						// surrounds the parent array, which ends the nested record.
+						if (sender != null)
+						{
+							IIdentifier prev = (sender as ArrayIdentifier).Children
+								.Where(item => (sender as ArrayIdentifier).Children.IndexOf(item) == (sender as ArrayIdentifier).Children.IndexOf(ident) - 1)
+								.ElementAtOrDefault(0);
+							
+							IIdentifier next = (sender as ArrayIdentifier).Children
+								.Where(item => (sender as ArrayIdentifier).Children.IndexOf(item) == (sender as ArrayIdentifier).Children.IndexOf(ident) + 1)
+								.ElementAtOrDefault(0);
+							
+							int mxt = -1;
+							int mxt2 = -1;
+							
+							if (prev != null && prev is LiteralIdentifier)
+							{
+								mxt = val.IndexOf((prev as LiteralIdentifier).Value);
+							}
+							
+							if (next != null && next is LiteralIdentifier)
+							{
+								mxt2 = val.IndexOf((next as LiteralIdentifier).Value);
+							}
+							
+							int mx = Math.Min(mxt, mxt2);
+							// This takes the nearest literal found; if only one of them is found,
+							// that one is used.
+							if (mx < 0 && (mxt > -1 || mxt2 > -1))
+								mx = Math.Max(mxt, mxt2);
+							
+							if (mx > -1)
+							{
+								val = val.Substring(0, mx);
+								pos = st + mx;
+								flag = true;
+							}
+						}
+						
+						node.Nodes.Add(new Node(fld.Name, val));
+						
+						if (flag)
+							return root1;
+					} // ArrayIdentifier
+					
+					else if (idChild is ArrayIdentifier) {
+						Node currIdNode = Parse(ident, idChild);
+						
+						if (currIdNode.Nodes.Count > 0)
+						{
+							// A trailing record with no children, left by a failed match, is
+							// dropped.
+							if (currIdNode.Nodes.Last().Nodes.Count == 0)
+								currIdNode.Nodes.Remove(currIdNode.Nodes.Last());
+						}
+						
+						node.Nodes.Add(currIdNode);
+					}
+				}
+			}
+			
+			return root1;
+		}
+		
+		public Node Parse()
+		{
+			pos = 0;
+			Node rootNode = Parse(null, ident);
+			
+			// A single record "0" is flattened so its children sit directly under the root.
+			if (rootNode.Nodes.Count == 1 && rootNode.Nodes[0].Name == "0") {
+				NodeCollection nodes = rootNode.Nodes[0].Nodes;
+				rootNode.Nodes.RemoveAt(0);
+				rootNode.Nodes.AddRange(nodes);
+			}
+			
+			return rootNode.Normalize();
+		}
+	}
+}
