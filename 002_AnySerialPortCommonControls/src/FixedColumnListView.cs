@@ -36,7 +36,7 @@ namespace AnySerialPort.Common.Controls
     /// <summary>
     /// Keeps header column widths fixed by vetoing drag tracking and watching the header window.
     /// </summary>
-    protected override void WndProc(ref Message m)
+    protected override void WndProc(ref System.Windows.Forms.Message m)
     {
       // Lets go of the header handle before the native window goes away.
       if (m.Msg == WM_DESTROY)
@@ -77,7 +77,7 @@ namespace AnySerialPort.Common.Controls
     /// </summary>
     private class HeaderWindow : NativeWindow
     {
-      protected override void WndProc(ref Message m)
+      protected override void WndProc(ref System.Windows.Forms.Message m)
       {
 
         if (m.Msg == WM_SETCURSOR)
