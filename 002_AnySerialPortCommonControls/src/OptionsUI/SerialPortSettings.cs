@@ -87,7 +87,7 @@ namespace AnySerialPort.Common.Controls.OptionsUI
             this.driver.FlowControl = this.FlowControl;
             this.driver.DtrEnable = this.DtrEnable;
             this.driver.RtsEnable = this.RtsEnable;
-            driver.Logger.Write(_T("PORT_SETTINGS_CHANGED"), Log.LogLevel.Normal);
+            driver.Logger.Write(_T("PORT_SETTINGS_CHANGED"), Log.LogLevel.Notice);
         }
 
         /// <summary>
