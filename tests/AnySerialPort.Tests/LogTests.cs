@@ -18,7 +18,7 @@ namespace AnySerialPort.Tests
             logger.Write("second", LogLevel.Alert);
 
             Assert.Equal(new[] { "first", "second" }, logger.Entries.Select(e => e.Message));
-            Assert.Equal(new[] { LogLevel.Debug, LogLevel.Alert }, logger.Entries.Select(e => e.Level));
+            Assert.Equal(new[] { LogLevel.Debug, LogLevel.Alert }, logger.Entries.Select(e => e.Level).ToArray());
             Assert.Equal(logger.Entries.ToList(), raised);
             Assert.Contains("[Alert] second", raised[1].ToString());
 
