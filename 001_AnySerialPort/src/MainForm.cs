@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using AnySerialPort.PluginFramework;
 
 namespace AnySerialPort
 {
@@ -20,9 +23,51 @@ namespace AnySerialPort
         private ToolStripStatusLabel lblStatus;
         private IContainer components = null;
 
+        private readonly List<IPlugin> plugins = new List<IPlugin>();
+
         public MainForm()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Loads each plugin assembly in the Plugins folder beside the program and hands it the
+        /// main menu and tool bar. A file that holds no plugin is skipped.
+        /// </summary>
+        private void LoadPlugins()
+        {
+            CommandBarManager commandBarManager = new CommandBarManager();
+            commandBarManager.CommandBars.Add(new CommandBar("MainMenu", menuStrip.Items));
+            commandBarManager.CommandBars.Add(new CommandBar("ToolBar", toolStrip.Items));
+
+            PluginServiceProvider services = new PluginServiceProvider();
+            services.AddService(typeof(ICommandBarManager), commandBarManager);
+
+            string folder = Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Plugins");
+            if (!Directory.Exists(folder))
+                return;
+
+            foreach (string file in Directory.GetFiles(folder, "*.dll"))
+            {
+                IPlugin plugin = Plugin.TryGetInstance(file);
+                if (plugin == null)
+                    continue;
+
+                plugin.Load(services);
+                plugins.Add(plugin);
+            }
+        }
+
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            LoadPlugins();
+        }
+
+        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            foreach (IPlugin plugin in plugins)
+                plugin.Unload(UnloadReason.Disable);
+            plugins.Clear();
         }
 
         private void miExit_Click(object sender, EventArgs e)
@@ -107,6 +152,8 @@ namespace AnySerialPort
             this.Name = "MainForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "AnySerialPort";
+            this.Load += new EventHandler(this.MainForm_Load);
+            this.FormClosed += new FormClosedEventHandler(this.MainForm_FormClosed);
             this.menuStrip.ResumeLayout(false);
             this.menuStrip.PerformLayout();
             this.statusStrip.ResumeLayout(false);

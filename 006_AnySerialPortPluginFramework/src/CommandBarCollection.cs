@@ -29,8 +29,8 @@ namespace AnySerialPort.PluginFramework
 
         public void Clear()
         {
-            // Only adding is supported. Clearing, copying and removing throw, so a command bar
-            // stays registered once added.
+            // Only adding is supported. Clearing and removing throw, so a command bar stays
+            // registered once added.
             throw new NotSupportedException();
         }
 
@@ -41,7 +41,7 @@ namespace AnySerialPort.PluginFramework
 
         public void CopyTo(ICommandBar[] array, int arrayIndex)
         {
-            throw new NotSupportedException();
+            items.CopyTo(array, arrayIndex);
         }
 
         public int Count

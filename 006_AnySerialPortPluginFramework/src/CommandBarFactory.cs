@@ -94,12 +94,14 @@ namespace AnySerialPort.PluginFramework
         }
 
         /// <summary>
-        /// The handler goes to the button's own Click. AddDropDown passes null and subscribes the
-        /// wrapper's item-clicked event instead.
+        /// The handler goes to the wrapper's item-clicked event, so it fires for clicks on child
+        /// items only.
         /// </summary>
         public static ICommandBarDropDownButton CreateDropDown(string text, EventHandler onItemClicked)
         {
-            return CreateItem<CommandBarDropDownButton>("DROPDOWN", text, null, onItemClicked);
+            ICommandBarDropDownButton dropDown = CreateItem<CommandBarDropDownButton>("DROPDOWN", text, null, null);
+            dropDown.Click += onItemClicked;
+            return dropDown;
         }
 
         public static ICommandBarLabel CreateLabel(string text, EventHandler onClick)
@@ -109,9 +111,11 @@ namespace AnySerialPort.PluginFramework
 
         public static ICommandBarMenu CreateMenu(string name, EventHandler onItemClicked)
         {
-            // The handler is attached to the menu item's own Click, so it also fires when the
-            // top-level menu is clicked and not only when a child is clicked.
-            return CreateItem<CommandBarMenu>("MENU", name, null, onItemClicked);
+            // The handler goes to the wrapper's item-clicked event, so it fires when a child is
+            // clicked and not when the menu itself opens.
+            ICommandBarMenu menu = CreateItem<CommandBarMenu>("MENU", name, null, null);
+            menu.Click += onItemClicked;
+            return menu;
         }
 
         public static ICommandBarProgressBar CreateProgressBar(string name)

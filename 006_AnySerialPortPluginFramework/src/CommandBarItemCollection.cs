@@ -58,9 +58,13 @@ namespace AnySerialPort.PluginFramework
         public ICommandBarItem this[int index]
         {
             get { return items[index]; }
-            // Replaces only the wrapper. The ToolStrip keeps its old item, so the two sequences
-            // diverge.
-            set { items[index] = value; }
+            // Replaces the wrapper and its ToolStrip item, so the two sequences stay in step.
+            set
+            {
+                items[index] = value;
+                owner.RemoveAt(index);
+                owner.Insert(index, (value as CommandBarItem).item);
+            }
         }
 
         #endregion
