@@ -4,7 +4,6 @@ namespace AnySerialPort.StateMachine.Commands
     using AnySerialPort.Data;
     using AnySerialPort.DevelopmentTime;
     using AnySerialPort.ExpressionLibrary;
-    using AnySerialPort.ExpressionLibrary.Code;
     using AnySerialPort.Localization;
     using System.Runtime.Serialization;
 
