@@ -87,6 +87,7 @@ namespace AnySerialPort.Common.Controls
       this.txtOtherDelims.Name = "txtOtherDelims";
       this.txtOtherDelims.Size = new System.Drawing.Size(21, 20);
       this.txtOtherDelims.TabIndex = 5;
+      this.txtOtherDelims.TextChanged += new System.EventHandler(this.cbDelimTab_CheckedChanged);
       // 
       // cbDelimOther
       // 
@@ -99,6 +100,7 @@ namespace AnySerialPort.Common.Controls
       this.cbDelimOther.Text = "Other :";
       this.cbDelimOther.UseVisualStyleBackColor = true;
       this.cbDelimOther.CheckedChanged += new System.EventHandler(this.cbDelimTab_CheckedChanged);
+      this.cbDelimOther.CheckedChanged += new System.EventHandler(this.cbDelimOther_CheckedChanged);
       // 
       // cbDelimSpace
       // 

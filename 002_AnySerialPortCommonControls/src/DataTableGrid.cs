@@ -89,7 +89,9 @@ namespace AnySerialPort.Common.Controls
 						    e.RowIndex >= dataTable.Rows.Count)
 								dataTable.NewRow ();
 
-						dataTable.Rows[e.RowIndex][e.ColumnIndex] = Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+						// The table column is found by name: after a column drag its index follows the
+						// display order, not the grid's ColumnIndex.
+						dataTable.Rows[e.RowIndex][Columns[e.ColumnIndex].Name] = Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
 				}
 				
 				public void SetDataTable (DataTable dataTable)

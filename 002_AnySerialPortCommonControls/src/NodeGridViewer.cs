@@ -228,6 +228,9 @@ namespace AnySerialPort.Common.Controls
 
 				public void AddRow (Driver driver, Node node)
 				{
+						// The driver's own tree; the shown tree (the field) changes only for the
+						// active driver, so Filter never shows another driver's records.
+						Node tree;
 						if (trees.ContainsKey(driver)) {
 								tree = trees[driver];
 						}
@@ -247,6 +250,7 @@ namespace AnySerialPort.Common.Controls
 						// Only the visible driver's grid is redrawn; other drivers just accumulate
 						// records.
 						if (ActiveDriver != null && ActiveDriver == driver) {
+							this.tree = tree;
 							SetRoot(TreeFilter.Filter(tree.Normalize (), userCompiledTemplate));
 						}
 				}
