@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms.Design;
 using System.Text.RegularExpressions;
-using Microsoft.Data.ConnectionUI.Dialog;
 using System.Security.Permissions;
 using AnySerialPort.Extensions;
 using AnySerialPort;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms.Design;
-using Microsoft.Data.ConnectionUI.Dialog;
 using System.Security.Permissions;
 using AnySerialPort.Extensions;
 using AnySerialPort;
