@@ -254,7 +254,7 @@ namespace AnySerialPort
             if(iCID > 0)
             {
                 // Driver must be set before this button is used.
-                this.Driver.LicenseManager.GenerateActivationKey(Licensing.SysInfoType.HDSerial, iCID, this.Driver.DriverID);
+                this.Driver.LicenseManager.GenerateActivationKey(Licensing.SysInfoType.DiskSerialNumber, iCID, this.Driver.DriverID);
                 Clipboard.SetText(this.Driver.LicenseManager.ActivationKey, TextDataFormat.Text);
                 // A key with fewer than five dash-separated groups throws when the boxes are
                 // filled.
