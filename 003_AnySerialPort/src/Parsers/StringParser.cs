@@ -79,8 +79,9 @@ namespace AnySerialPort.Parsers
 						}
 						
 						else {
-							// The last field of the template takes the rest of the input.
-							val = src.Substring(st);
+							// The last field of the template takes the rest of the input; after a
+							// literal that was not found, pos is past the end and the rest is empty.
+							val = src.Substring(Math.Min(st, srcLen));
 							pos += val.Length;
 						}
 						

@@ -90,6 +90,7 @@ namespace AnySerialPort.Parsers
 			return match;
 		}
 		private bool array() {
+			int depth = this.writers.Count;
 			bool match = And(()=>{
 				return Char('@') && identifier(str => {
 					var arrident = new ArrayIdentifier(str);
@@ -100,6 +101,12 @@ namespace AnySerialPort.Parsers
 				}) && Char('{') && arrayitems() && Char('}');
 				
 			});
+			// A failed "@name{" match takes back the group it pushed, so the parse stays in the
+			// enclosing writer.
+			if (!match && this.writers.Count > depth) {
+				ArrayIdentifier orphan = this.writers.Pop();
+				this.writers.Peek().Children.Remove(orphan);
+			}
 			return match;
 		}
 		// arrayitem holds, field, literal or arrays, but arrays should be reset with }

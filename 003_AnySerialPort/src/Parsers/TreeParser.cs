@@ -40,22 +40,8 @@ namespace AnySerialPort.Parsers
             }
             public void Write(Node context, StringBuilder output)
             {
-                output.Append(Unescape(literal.Value));
-            }
-            private string Unescape(string input)
-            {
-                var sb = new StringBuilder();
-
-                for (int i = 0; i < input.Length; i++)
-                {
-                    char chr = input[i];
-                    // A backslash takes the next character literally; a backslash at the very end
-                    // has nothing to escape and is kept as is.
-                    if (chr == '\\' && i < input.Length - 1)
-                    { chr = input[++i]; }
-                    sb.Append(chr);
-                }
-                return sb.ToString();
+                // TemplateParser has already unescaped the literal, so it is written as it is.
+                output.Append(literal.Value);
             }
         }
 
