@@ -314,7 +314,7 @@ namespace AnySerialPort
                 commPort.Recv(e);
 
                 if (e.Buffer != null)
-                    e.Buffer = dataConverter.GetString(e.Buffer);
+                    e.Buffer = DataConverter.GetString(e.Buffer);
             }
         }
 
@@ -324,7 +324,7 @@ namespace AnySerialPort
                 Logger.Write("send: Driver is not running", LogLevel.Warning);
 
             if (IsRunning)
-                commPort.Send(dataConverter.GetBytes(data));
+                commPort.Send(DataConverter.GetBytes(data));
         }
 
         public void Send(Message msg, bool urgent)
@@ -394,10 +394,10 @@ namespace AnySerialPort
             if (SentBytes < 0)
                 SentBytes = e.SentBytes;
 
-            dataBuffer = dataConverter.GetString(e.Data);
+            dataBuffer = DataConverter.GetString(e.Data);
             // Each history line has the form title, time and then the data after a tab, for
             // example "[RECV] 14:03:22.015\tABC".
-            dataHistory.Append((e.EventType == SerialData.DataIn) ? recvTitle : sendTitle);
+            dataHistory.Append((e.EventType == DataEventType.Received) ? recvTitle : sendTitle);
             dataHistory.Append(" " + e.DateTime.ToString("HH:mm:ss.fff"));
             dataHistory.AppendLine("\t" + dataBuffer);
             currentHistoryLine++;
@@ -691,7 +691,7 @@ namespace AnySerialPort
             {
                 // Manual upload is offered only when the state machine defines a state named
                 // ManualUpload.
-                return stateMachine.FindState("ManualUpload") != null;
+                return StateMachine.FindState("ManualUpload") != null;
             }
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using AnySerialPort;
-using AnySerialPort.UI.Controls.Designer.Controller;
-using AnySerialPort.UI.Controls.Designer;
 
 namespace AnySerialPort.StateMachine.Commands
 {

@@ -3,8 +3,6 @@ using System.Windows.Forms.Design;
 using Microsoft.Data.ConnectionUI.Dialog;
 using System.Security.Permissions;
 using AnySerialPort;
-using AnySerialPort.UI.Controls.Designer.Controller;
-using AnySerialPort.UI.Controls.Designer;
 
 namespace AnySerialPort.StateMachine.Commands
 {

@@ -2,7 +2,6 @@ namespace AnySerialPort.StateMachine.Commands
 {
     using System;
     using AnySerialPort.Data;
-    using AnySerialPort.DevelopmentTime;
     using AnySerialPort.ExpressionLibrary;
     using AnySerialPort.ExpressionLibrary.Code;
     using AnySerialPort.Localization;

@@ -5,8 +5,6 @@ using Microsoft.Data.ConnectionUI.Dialog;
 using System.Security.Permissions;
 using AnySerialPort.Extensions;
 using AnySerialPort;
-using AnySerialPort.UI.Controls.Designer.Controller;
-using AnySerialPort.UI.Controls.Designer;
 
 namespace AnySerialPort.StateMachine.Commands
 {
