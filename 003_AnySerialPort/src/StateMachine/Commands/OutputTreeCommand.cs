@@ -3,7 +3,6 @@ namespace AnySerialPort.StateMachine.Commands
     using System;
     using AnySerialPort.Data;
     using AnySerialPort.ExpressionLibrary;
-    using AnySerialPort.ExpressionLibrary.Code;
     using AnySerialPort.Localization;
 
     /// <summary>
