@@ -18,6 +18,7 @@ namespace AnySerialPort.StateMachine.Commands
         private string target;
         private bool isCaseSensitive = false;
 
+        [NonSerialized]
         private Match match; //The result of a match call , next time get the match from this result rather then  from return table
         
         /// <summary>
