@@ -10,7 +10,7 @@ namespace AnySerialPort.Tests
 {
     public class StateMachineTests
     {
-        static State S(string name, params ICommand[] commands)
+        internal static State S(string name, params ICommand[] commands)
         {
             State state = new State(name);
             state.Actions.AddRange(commands);
@@ -19,9 +19,9 @@ namespace AnySerialPort.Tests
 
         static CodeBlock B(params ICommand[] commands) => new CodeBlock(commands);
 
-        static AssignVariableCommand Our(string name, object value) => new AssignVariableCommand("our", name, AssignOperatorType.Assign, value);
+        internal static AssignVariableCommand Our(string name, object value) => new AssignVariableCommand("our", name, AssignOperatorType.Assign, value);
 
-        static Driver NewDriver(string port, params State[] states)
+        internal static Driver NewDriver(string port, params State[] states)
         {
             Driver driver = new Driver("test") { PortName = port, BaudRate = 9600, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One };
             driver.StateMachine.States.AddRange(states);
@@ -35,7 +35,7 @@ namespace AnySerialPort.Tests
             return writer.Output;
         }
 
-        static object Var(Driver driver, string name) => driver.StateMachine.Context.Lookup(name);
+        internal static object Var(Driver driver, string name) => driver.StateMachine.Context.Lookup(name);
 
         [Fact]
         public void DriverSendsReceivesEchoTestsAssignsAndJumps()
