@@ -3,8 +3,6 @@ using System.Windows.Forms.Design;
 using System.Text.RegularExpressions;
 using System.Security.Permissions;
 using AnySerialPort;
-using AnySerialPort.UI.Controls.Designer.Controller;
-using AnySerialPort.UI.Controls.Designer;
 
 namespace AnySerialPort.StateMachine.Commands
 {
@@ -19,6 +17,7 @@ namespace AnySerialPort.StateMachine.Commands
         private string target;
         private bool isCaseSensitive = false;
 
+        [NonSerialized]
         private Match match; //The result of a match call , next time get the match from this result rather then  from return table
         
         /// <summary>
