@@ -4,6 +4,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using AnySerialPort.Common.Controls;
+using AnySerialPort.Common.Controls.OptionsUI;
+using AnySerialPort.Data;
 using AnySerialPort.Log;
 using AnySerialPort.PluginFramework;
 using AnySerialPort.UIComponents;
@@ -29,7 +32,9 @@ namespace AnySerialPort
         private ToolStripSeparator miDriverSeparator;
         private ToolStripMenuItem miDatabase;
         private ToolStripMenuItem miLicence;
+        private ToolStripMenuItem miLookupTables;
         private ToolStripMenuItem miTools;
+        private ToolStripMenuItem miOptions;
         private ToolStrip toolStrip;
         private ToolStripButton btnOpen;
         private ToolStripButton btnStart;
@@ -41,9 +46,11 @@ namespace AnySerialPort
         private TabPage tabProperties;
         private TabPage tabData;
         private TabPage tabLog;
+        private TabPage tabNodes;
         private PropertyGrid propertyGrid;
         private TextBox txtHistory;
         private ListBox lstLog;
+        private NodeGridViewer nodeGridViewer;
         private OpenFileDialog openFileDialog;
         private IContainer components = null;
 
@@ -105,6 +112,7 @@ namespace AnySerialPort
             e.Driver.Logger.EntryWritten += driver_LogEntryWritten;
             e.Driver.Started += driver_StartedOrStopped;
             e.Driver.Stopped += driver_StartedOrStopped;
+            e.Driver.NodeCreated += driver_NodeCreated;
         }
 
         private void indicatorPanel_ActiveDriverChanged(object sender, DriverEventArgs e)
@@ -114,6 +122,8 @@ namespace AnySerialPort
             lstLog.Items.Clear();
             foreach (LogEntry entry in e.Driver.Logger.Entries)
                 lstLog.Items.Add(entry);
+            nodeGridViewer.TreeNotation = e.Driver.TreeParserTemplates[Driver.GRIDVIEW_TREEPARSER_TEMPLATENAME];
+            nodeGridViewer.ActiveDriver = e.Driver;
             UpdateDriverCommands();
         }
 
@@ -129,6 +139,11 @@ namespace AnySerialPort
             Driver active = indicatorPanel.ActiveDriver;
             if (active != null && sender == active.Logger)
                 BeginInvoke(new MethodInvoker(delegate { lstLog.Items.Add(e.Entry); }));
+        }
+
+        private void driver_NodeCreated(object sender, NodeEventArgs e)
+        {
+            BeginInvoke(new MethodInvoker(delegate { nodeGridViewer.AddRow((Driver)sender, e.Node); }));
         }
 
         private void driver_StartedOrStopped(object sender, EventArgs e)
@@ -152,7 +167,7 @@ namespace AnySerialPort
             miStart.Enabled = btnStart.Enabled = driver != null && !running;
             miStop.Enabled = btnStop.Enabled = running;
             miManualUpload.Enabled = running && driver.IsManualUploadSupported;
-            miDatabase.Enabled = miLicence.Enabled = driver != null;
+            miDatabase.Enabled = miLicence.Enabled = miLookupTables.Enabled = miOptions.Enabled = driver != null;
             lblStatus.Text = driver == null ? "Ready" : driver.Description + (running ? " - running" : "");
         }
 
@@ -236,6 +251,27 @@ namespace AnySerialPort
             }
         }
 
+        private void miLookupTables_Click(object sender, EventArgs e)
+        {
+            using (DataTableViewer viewer = new DataTableViewer())
+            {
+                viewer.SetDataSource(indicatorPanel.ActiveDriver);
+                viewer.ShowDialog(this);
+            }
+        }
+
+        private void miOptions_Click(object sender, EventArgs e)
+        {
+            using (OptionsWindow window = new OptionsWindow())
+            {
+                window.RegisterControl(window.NODE_SERIALPORT, new SerialPortSettings());
+                window.RegisterControl(window.NODE_GENERAL, new DataLogging());
+                window.SetDriver(indicatorPanel.ActiveDriver);
+                if (window.ShowDialog(this) == DialogResult.OK)
+                    propertyGrid.Refresh();
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -261,7 +297,9 @@ namespace AnySerialPort
             this.miDriverSeparator = new ToolStripSeparator();
             this.miDatabase = new ToolStripMenuItem();
             this.miLicence = new ToolStripMenuItem();
+            this.miLookupTables = new ToolStripMenuItem();
             this.miTools = new ToolStripMenuItem();
+            this.miOptions = new ToolStripMenuItem();
             this.toolStrip = new ToolStrip();
             this.btnOpen = new ToolStripButton();
             this.btnStart = new ToolStripButton();
@@ -273,9 +311,11 @@ namespace AnySerialPort
             this.tabProperties = new TabPage();
             this.tabData = new TabPage();
             this.tabLog = new TabPage();
+            this.tabNodes = new TabPage();
             this.propertyGrid = new PropertyGrid();
             this.txtHistory = new TextBox();
             this.lstLog = new ListBox();
+            this.nodeGridViewer = new NodeGridViewer();
             this.openFileDialog = new OpenFileDialog();
             this.menuStrip.SuspendLayout();
             this.toolStrip.SuspendLayout();
@@ -316,7 +356,7 @@ namespace AnySerialPort
             // 
             // miDriver
             // 
-            this.miDriver.DropDownItems.AddRange(new ToolStripItem[] { this.miStart, this.miStop, this.miManualUpload, this.miDriverSeparator, this.miDatabase, this.miLicence });
+            this.miDriver.DropDownItems.AddRange(new ToolStripItem[] { this.miStart, this.miStop, this.miManualUpload, this.miDriverSeparator, this.miDatabase, this.miLicence, this.miLookupTables });
             this.miDriver.Name = "miDriver";
             this.miDriver.Text = "&Driver";
             // 
@@ -352,10 +392,23 @@ namespace AnySerialPort
             this.miLicence.Text = "Apply &licence...";
             this.miLicence.Click += new EventHandler(this.miLicence_Click);
             // 
+            // miLookupTables
+            // 
+            this.miLookupTables.Name = "miLookupTables";
+            this.miLookupTables.Text = "Look&up tables...";
+            this.miLookupTables.Click += new EventHandler(this.miLookupTables_Click);
+            // 
             // miTools
             // 
+            this.miTools.DropDownItems.AddRange(new ToolStripItem[] { this.miOptions });
             this.miTools.Name = "miTools";
             this.miTools.Text = "&Tools";
+            // 
+            // miOptions
+            // 
+            this.miOptions.Name = "miOptions";
+            this.miOptions.Text = "&Options...";
+            this.miOptions.Click += new EventHandler(this.miOptions_Click);
             // 
             // toolStrip
             // 
@@ -407,6 +460,7 @@ namespace AnySerialPort
             this.tabControl.Controls.Add(this.tabProperties);
             this.tabControl.Controls.Add(this.tabData);
             this.tabControl.Controls.Add(this.tabLog);
+            this.tabControl.Controls.Add(this.tabNodes);
             this.tabControl.Dock = DockStyle.Fill;
             this.tabControl.Name = "tabControl";
             // 
@@ -428,6 +482,12 @@ namespace AnySerialPort
             this.tabLog.Name = "tabLog";
             this.tabLog.Text = "Log";
             // 
+            // tabNodes
+            // 
+            this.tabNodes.Controls.Add(this.nodeGridViewer);
+            this.tabNodes.Name = "tabNodes";
+            this.tabNodes.Text = "Nodes";
+            // 
             // propertyGrid
             // 
             this.propertyGrid.Dock = DockStyle.Fill;
@@ -448,6 +508,11 @@ namespace AnySerialPort
             this.lstLog.Dock = DockStyle.Fill;
             this.lstLog.IntegralHeight = false;
             this.lstLog.Name = "lstLog";
+            // 
+            // nodeGridViewer
+            // 
+            this.nodeGridViewer.Dock = DockStyle.Fill;
+            this.nodeGridViewer.Name = "nodeGridViewer";
             // 
             // openFileDialog
             // 
