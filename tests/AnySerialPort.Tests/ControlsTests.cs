@@ -1,8 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using AnySerialPort.Common.Controls;
+using AnySerialPort.Common.Controls.OptionsUI;
+using AnySerialPort.Localization;
+using AnySerialPort.Parsers;
+using AnySerialPort.StateMachine.Commands;
 using Xunit;
 
 namespace AnySerialPort.Tests
@@ -82,6 +88,118 @@ namespace AnySerialPort.Tests
 
                 Assert.Equal(2, All(settings).OfType<ComboBox>().Count());
             }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void OptionsWindowSavesBaudRateAndTitlesOnOkOnly(bool ok)
+        {
+            var driver = new Driver("d") { BaudRate = 9600, ReceiverTitle = "R", SenderTitle = "S", MaxDataHistoryLine = 500 };
+            using (var window = new OptionsWindow())
+            {
+                window.RegisterControl(window.NODE_SERIALPORT, new SerialPortSettings());
+                window.RegisterControl(window.NODE_GENERAL, new DataLogging());
+                window.SetDriver(driver);
+                using (OnDialogs(w =>
+                {
+                    var tree = Find<TreeView>(w, "treeView1");
+                    tree.SelectedNode = window.NODE_SERIALPORT;
+                    var rate = Find<ComboBox>(w, "cbBaudRate");
+                    rate.Focus();
+                    rate.SelectedItem = "19200";
+                    Find<Button>(w, "btnOK").Focus();
+                    tree.SelectedNode = window.NODE_GENERAL;
+                    Find<TextBox>(w, "txtRecvTitle").Text = "In";
+                    Find<Button>(w, ok ? "btnOK" : "btnCancel").PerformClick();
+                }))
+                    window.ShowDialog();
+            }
+            Assert.Equal(ok ? 19200 : 9600, driver.BaudRate);
+            Assert.Equal(ok ? "In" : "R", driver.ReceiverTitle);
+        }
+
+        [Theory]
+        [InlineData("abc", "ERR_VALUE_MUST_BE_INTEGER")]
+        [InlineData("2001", "ERR_VALUE_MUST_BE_BETWEEN")]
+        public void DataLoggingRefusesBadLineCount(string text, string error)
+        {
+            using (var page = new DataLogging())
+            {
+                page.SetDriver(new Driver("d"));
+                Find<TextBox>(page, "txtMaxDataLines").Text = text;
+
+                var provider = (ErrorProvider)typeof(DataLogging).GetField("errorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                Assert.False(page.IsChanged);
+                Assert.Equal(string.Format(Locale.GetString(error), 100, 2000), provider.GetError(Find<TextBox>(page, "txtMaxDataLines")));
+            }
+        }
+
+        [Fact]
+        public void FilterShowsOnlyTheActiveDriversRecords()
+        {
+            Driver shown = new Driver("shown"), other = new Driver("other");
+            using (var form = new Form())
+            {
+                var viewer = new NodeGridViewer { TreeNotation = new TemplateParser("$a").Parse() };
+                form.Controls.Add(viewer);
+                form.Show();
+                viewer.ActiveDriver = shown;
+                viewer.AddRow(shown, new StringParser("1", "$a").Parse());
+                viewer.AddRow(other, new StringParser("2", "$a").Parse());
+
+                using (OnDialogs(w => Find<Button>(w, "btnOK").PerformClick()))
+                    Find<ToolStrip>(viewer, "toolStrip1").Items["btnFilter"].PerformClick();
+
+                var grid = Find<DataGridView>(viewer, "dataGridView1");
+                Assert.Equal("1", grid.Rows.Cast<DataGridViewRow>().Single().Cells["a"].Value);
+            }
+        }
+
+        [Fact]
+        public void ImportedCsvFeedsScriptLookupAndExportWritesItBack()
+        {
+            string csv = Path.GetTempFileName(), export = csv + ".out";
+            File.WriteAllText(csv, "Code;Price\nA;10\nB;20\n");
+            using (var device = new SerialDevice())
+            using (var viewer = new DataTableViewer())
+            {
+                Driver driver = StateMachineTests.NewDriver(device.Port, StateMachineTests.S("Main",
+                    new AssignVariableCommand("our", "$p", AssignOperatorType.Assign, new LookupTableCommand("Rates", "Code", "B", "Price")),
+                    new WaitCommand(50)));
+                viewer.SetDataSource(driver);
+                viewer.Show();
+                var file = (ToolStripMenuItem)Find<MenuStrip>(viewer, "menuStrip1").Items[0];
+                using (OnDialogs(
+                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = csv; ClickButton(w, "Open"); },
+                    w => Find<Button>(w, "btnOK").PerformClick(),
+                    w =>
+                    {
+                        Find<CheckBox>(w, "cbExcludeFirstRow").Checked = true;
+                        var combos = All(w).OfType<ComboBox>().ToList();
+                        combos[0].SelectedItem = "Code";
+                        combos[1].SelectedItem = "Price";
+                        Find<Button>(w, "btnFinish").PerformClick();
+                    },
+                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = export; ClickButton(w, "Save"); }))
+                {
+                    file.DropDownItems["miFileImport"].PerformClick();
+                    file.DropDownItems["miFileExport"].PerformClick();
+                }
+
+                driver.Run();
+                Assert.True(SerialDevice.WaitFor(() => StateMachineTests.Var(driver, "$p") != null));
+                driver.Terminate();
+                Assert.Equal("20", StateMachineTests.Var(driver, "$p"));
+                Assert.Equal(File.ReadAllText(csv), File.ReadAllText(export).Replace("\r\n", "\n"));
+            }
+            File.Delete(csv);
+            File.Delete(export);
+        }
+
+        static void ClickButton(Form dialog, string text)
+        {
+            All(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
         }
     }
 }
