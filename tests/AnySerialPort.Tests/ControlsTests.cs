@@ -201,5 +201,58 @@ namespace AnySerialPort.Tests
         {
             All(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
         }
+
+        [Fact]
+        public void NodeGridShowsTreeoutTreeGoesUpAndFilters()
+        {
+            using (var device = new SerialDevice())
+            using (var form = new Form())
+            {
+                Driver driver = StateMachineTests.NewDriver(device.Port, StateMachineTests.S("Main",
+                    new AssignVariableCommand("our", "$t", AssignOperatorType.Assign, new ParseStringCommand("A:1,2", "rec")),
+                    new OutputTreeCommand("$t"), new WaitCommand(50)));
+                driver.TextParserTemplates["rec"] = new TemplateParser("$id:@v{$x,}").Parse();
+                driver.GridViewTreeNotation = "$id:@v{$x,}";
+                var viewer = new NodeGridViewer { TreeNotation = driver.TreeParserTemplates[Driver.GRIDVIEW_TREEPARSER_TEMPLATENAME] };
+                form.Controls.Add(viewer);
+                form.Show();
+                viewer.ActiveDriver = driver;
+                driver.NodeCreated += (s, e) => viewer.BeginInvoke(new MethodInvoker(() => viewer.AddRow(driver, e.Node)));
+                var grid = Find<DataGridView>(viewer, "dataGridView1");
+                Func<string> columns = () => string.Join(",", grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
+
+                driver.Run();
+                Assert.True(SerialDevice.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count > 0; }));
+                driver.Terminate();
+                Assert.Equal("id,v", columns());
+
+                typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new DataGridViewCellEventArgs(grid.Columns["v"].Index, 0) });
+                Assert.Equal("x", columns());
+                Assert.Equal(new object[] { "1", "2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["x"].Value));
+
+                var tools = Find<ToolStrip>(viewer, "toolStrip1");
+                tools.Items["btnUp"].PerformClick();
+                Assert.Equal("id,v", columns());
+
+                using (OnDialogs(w =>
+                {
+                    AllNodes(Find<TreeView>(w, "treeView1").Nodes).First(n => n.Text == "v").Checked = false;
+                    Find<Button>(w, "btnOK").PerformClick();
+                }))
+                    tools.Items["btnFilter"].PerformClick();
+                Assert.Equal("id", columns());
+            }
+        }
+
+        static IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                yield return n;
+                foreach (TreeNode m in AllNodes(n.Nodes))
+                    yield return m;
+            }
+        }
     }
 }
