@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using AnySerialPort.StateMachine.Commands;
+using AnySerialPort.UIComponents;
+using Xunit;
+using static AnySerialPort.Tests.StateMachineTests;
+
+namespace AnySerialPort.Tests
+{
+    public class MainFormTests
+    {
+        internal static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
+
+        internal static ToolStripItem MenuItem(ToolStripItemCollection items, string name)
+        {
+            foreach (ToolStripItem item in items)
+            {
+                ToolStripItem found = item.Name == name ? item : item is ToolStripDropDownItem ? MenuItem(((ToolStripDropDownItem)item).DropDownItems, name) : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        internal static void Click(Form form, string menuItem) => MenuItem(form.MainMenuStrip.Items, menuItem).PerformClick();
+
+        internal static bool WaitFor(Func<bool> condition) => SerialDevice.WaitFor(() => { Application.DoEvents(); return condition(); });
+
+        internal static string SaveDriver(Driver driver)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "asp-" + Guid.NewGuid().ToString("N") + ".drv");
+            driver.SaveToFile(file);
+            return file;
+        }
+
+        [Fact]
+        public void DriverListAddsFilesWithUniqueIdsOnceAndSelects()
+        {
+            string first = SaveDriver(NewDriver("/dev/null", S("Main")));
+            string second = SaveDriver(NewDriver("/dev/null", S("Main")));
+            using (var form = new MainForm())
+            {
+                form.Show();
+                var panel = Find<IndicatorPanel>(form, "indicatorPanel");
+                Driver changed = null;
+                panel.ActiveDriverChanged += (s, e) => changed = e.Driver;
+
+                Driver a = panel.AddDriver(first);
+                Driver b = panel.AddDriver(second);
+                panel.AddDriver(first);
+
+                Assert.Equal(new[] { a, b }, panel.Drivers);
+                Assert.Equal(new[] { "0000", "0001" }, panel.Drivers.Select(d => d.DriverID));
+                Assert.Equal("0001", Driver.LoadFromFile(second).DriverID);
+
+                panel.ActiveDriver = b;
+                Assert.Same(b, changed);
+                Assert.Same(b, Find<PropertyGrid>(form, "propertyGrid").SelectedObject);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void StartAndStopFromTheWindowShowTraffic()
+        {
+            using (var device = new SerialDevice())
+            using (var form = new MainForm())
+            {
+                string file = SaveDriver(NewDriver(device.Port, S("Main", new SendDataCommand("PING"), new RecvDataCommand(2), new WaitCommand(200))));
+                form.Show();
+                var panel = Find<IndicatorPanel>(form, "indicatorPanel");
+                Driver driver = panel.AddDriver(file);
+                panel.ActiveDriver = driver;
+
+                Click(form, "miStart");
+                Assert.True(driver.IsRunning);
+                var history = Find<TextBox>(form, "txtHistory");
+                Assert.True(WaitFor(() => history.Text.Contains("[RECV]")));
+                Assert.Contains("[SEND]", history.Text);
+                Assert.True(WaitFor(() => Find<ListBox>(form, "lstLog").Items.Count >= 3));
+
+                Click(form, "miStop");
+                Assert.False(driver.IsRunning);
+                form.Close();
+            }
+        }
+
+        // A well-formed key for customer 1 and driver 0000, given as both keys: always refused.
+        const string WrongKey = "86UMCFB-P8NUMCF-BP8NUMC-FBP8JUM-CFBP8N5";
+
+        [Fact]
+        public void LicenceDialogRefusesWrongKeys()
+        {
+            Driver driver = NewDriver("/dev/null", S("Main"));
+            string actKey = driver.Lic_ActKey;
+            using (var dialog = new ApplyDriverLicence { Driver = driver })
+            {
+                string[] groups = WrongKey.Split('-');
+                for (int i = 1; i <= 5; i++)
+                {
+                    dialog.Controls.Find("txtActKey" + i, true)[0].Text = groups[i - 1];
+                    dialog.Controls.Find("txtProKey" + i, true)[0].Text = groups[i - 1];
+                }
+                ((Button)dialog.Controls.Find("btnRegister", true)[0]).PerformClick();
+            }
+            Assert.Equal(actKey, driver.Lic_ActKey);
+            Assert.False(driver.ApplyDriverLicence(WrongKey, WrongKey));
+        }
+
+        [Fact]
+        public void SamplePluginAddsItsItemsAndShowsTheActiveDriver()
+        {
+            string plugins = Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Plugins");
+            Directory.CreateDirectory(plugins);
+            File.Copy(typeof(SamplePlugin.SamplePlugin).Assembly.Location, Path.Combine(plugins, "SamplePlugin.dll"), true);
+            File.WriteAllText(Path.Combine(plugins, "NotAPlugin.dll"), "not an assembly");
+            try
+            {
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    var panel = Find<IndicatorPanel>(form, "indicatorPanel");
+                    panel.ActiveDriver = panel.AddDriver(SaveDriver(NewDriver("/dev/null", S("Main"))));
+                    ToolStrip toolStrip = Find<ToolStrip>(form, "toolStrip");
+                    ToolStripItem button = toolStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Active driver");
+                    Assert.Contains(form.MainMenuStrip.Items.Cast<ToolStripItem>(), i => i.Text == "&Sample");
+
+                    button.PerformClick();
+                    Assert.Equal("test", toolStrip.Items[toolStrip.Items.IndexOf(button) + 1].Text);
+
+                    form.Close();
+                    Assert.DoesNotContain(toolStrip.Items.Cast<ToolStripItem>(), i => i.Text == "Active driver");
+                }
+            }
+            finally
+            {
+                Directory.Delete(plugins, true);
+            }
+        }
+    }
+}
