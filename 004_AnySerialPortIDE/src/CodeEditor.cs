@@ -499,19 +499,19 @@ namespace AnySerialPort.IDE
 		}
 
 		/// <summary>
-		/// Sums line lengths up to the given zero-based line; newline characters are not counted,
-		/// so the caret lands earlier the further down the line is.
+		/// Sums line lengths, each with its newline, up to the given zero-based line, so the caret
+		/// lands at the start of that line.
 		/// </summary>
 		public void GotoLine(int line) {
 			int i = 0, pos = 0;
 			foreach (string txt in rbCodeEditor.Lines) {
 				if (i == line)
 					break;
-				pos += txt.Length;
+				pos += txt.Length + 1;
 				i++;
 			}
 
-			rbCodeEditor.SelectionStart = pos - 1;
+			rbCodeEditor.SelectionStart = pos;
 			rbCodeEditor.ScrollToCaret();
 			rbCodeEditor.Focus();
 
