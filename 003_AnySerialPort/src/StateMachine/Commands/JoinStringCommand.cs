@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms.Design;
 using System.Security.Permissions;
 using AnySerialPort;
-using AnySerialPort.UI.Controls.Designer.Controller;
-using AnySerialPort.UI.Controls.Designer;
 
 namespace AnySerialPort.StateMachine.Commands
 {
