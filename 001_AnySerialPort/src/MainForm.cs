@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using AnySerialPort.IDE;
 using AnySerialPort.Log;
 using AnySerialPort.PluginFramework;
 using AnySerialPort.UIComponents;
@@ -11,8 +12,8 @@ using AnySerialPort.UIComponents;
 namespace AnySerialPort
 {
     /// <summary>
-    /// The program's main window: the driver list, the active driver's properties, data history
-    /// and log, menus, tool bar and status bar.
+    /// The program's main window: the driver list, the active driver's properties, data history,
+    /// log, script and variables, menus, tool bar and status bar.
     /// </summary>
     public class MainForm : Form
     {
@@ -29,6 +30,13 @@ namespace AnySerialPort
         private ToolStripSeparator miDriverSeparator;
         private ToolStripMenuItem miDatabase;
         private ToolStripMenuItem miLicence;
+        private ToolStripMenuItem miDebug;
+        private ToolStripMenuItem miAttach;
+        private ToolStripMenuItem miDetach;
+        private ToolStripSeparator miDebugSeparator;
+        private ToolStripMenuItem miStep;
+        private ToolStripMenuItem miContinue;
+        private ToolStripMenuItem miPause;
         private ToolStripMenuItem miTools;
         private ToolStrip toolStrip;
         private ToolStripButton btnOpen;
@@ -41,13 +49,18 @@ namespace AnySerialPort
         private TabPage tabProperties;
         private TabPage tabData;
         private TabPage tabLog;
+        private TabPage tabScript;
         private PropertyGrid propertyGrid;
         private TextBox txtHistory;
         private ListBox lstLog;
+        private CodeEditor codeEditor;
+        private LocalsWindow localsWindow;
         private OpenFileDialog openFileDialog;
         private IContainer components = null;
 
         private readonly List<IPlugin> plugins = new List<IPlugin>();
+        private Debugger debugger;
+        private bool debugging;
 
         public MainForm()
         {
@@ -114,7 +127,21 @@ namespace AnySerialPort
             lstLog.Items.Clear();
             foreach (LogEntry entry in e.Driver.Logger.Entries)
                 lstLog.Items.Add(entry);
+            ShowScript(e.Driver);
             UpdateDriverCommands();
+        }
+
+        /// <summary>
+        /// Shows the driver's script and variables through a new debugger; the one attached to the
+        /// previous driver is detached first, so its script runs on.
+        /// </summary>
+        private void ShowScript(Driver driver)
+        {
+            if (debugging)
+                miDetach_Click(this, EventArgs.Empty);
+            debugger = new Debugger(driver.StateMachine);
+            codeEditor.SetDebugger(debugger);
+            localsWindow.SetDebugger(debugger);
         }
 
         // The driver events come from the port and script threads.
@@ -153,6 +180,8 @@ namespace AnySerialPort
             miStop.Enabled = btnStop.Enabled = running;
             miManualUpload.Enabled = running && driver.IsManualUploadSupported;
             miDatabase.Enabled = miLicence.Enabled = driver != null;
+            miAttach.Enabled = driver != null && !debugging;
+            miDetach.Enabled = miStep.Enabled = miContinue.Enabled = miPause.Enabled = debugging;
             lblStatus.Text = driver == null ? "Ready" : driver.Description + (running ? " - running" : "");
         }
 
@@ -236,6 +265,41 @@ namespace AnySerialPort
             }
         }
 
+        /// <summary>
+        /// Attaching pauses the script at its next command (its first when the driver is started
+        /// afterwards).
+        /// </summary>
+        private void miAttach_Click(object sender, EventArgs e)
+        {
+            tabControl.SelectedTab = tabScript;
+            debugger.SetSync(0);
+            debugger.Attach();
+            debugging = true;
+            UpdateDriverCommands();
+        }
+
+        private void miDetach_Click(object sender, EventArgs e)
+        {
+            debugger.Detach();
+            debugging = false;
+            UpdateDriverCommands();
+        }
+
+        private void miStep_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(1);
+        }
+
+        private void miContinue_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(2);
+        }
+
+        private void miPause_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(0);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -261,6 +325,13 @@ namespace AnySerialPort
             this.miDriverSeparator = new ToolStripSeparator();
             this.miDatabase = new ToolStripMenuItem();
             this.miLicence = new ToolStripMenuItem();
+            this.miDebug = new ToolStripMenuItem();
+            this.miAttach = new ToolStripMenuItem();
+            this.miDetach = new ToolStripMenuItem();
+            this.miDebugSeparator = new ToolStripSeparator();
+            this.miStep = new ToolStripMenuItem();
+            this.miContinue = new ToolStripMenuItem();
+            this.miPause = new ToolStripMenuItem();
             this.miTools = new ToolStripMenuItem();
             this.toolStrip = new ToolStrip();
             this.btnOpen = new ToolStripButton();
@@ -273,9 +344,12 @@ namespace AnySerialPort
             this.tabProperties = new TabPage();
             this.tabData = new TabPage();
             this.tabLog = new TabPage();
+            this.tabScript = new TabPage();
             this.propertyGrid = new PropertyGrid();
             this.txtHistory = new TextBox();
             this.lstLog = new ListBox();
+            this.codeEditor = new CodeEditor();
+            this.localsWindow = new LocalsWindow();
             this.openFileDialog = new OpenFileDialog();
             this.menuStrip.SuspendLayout();
             this.toolStrip.SuspendLayout();
@@ -285,7 +359,7 @@ namespace AnySerialPort
             // 
             // menuStrip
             // 
-            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.miFile, this.miDriver, this.miTools });
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.miFile, this.miDriver, this.miDebug, this.miTools });
             this.menuStrip.Name = "menuStrip";
             // 
             // miFile
@@ -352,6 +426,42 @@ namespace AnySerialPort
             this.miLicence.Text = "Apply &licence...";
             this.miLicence.Click += new EventHandler(this.miLicence_Click);
             // 
+            // miDebug
+            // 
+            this.miDebug.DropDownItems.AddRange(new ToolStripItem[] { this.miAttach, this.miDetach, this.miDebugSeparator, this.miStep, this.miContinue, this.miPause });
+            this.miDebug.Name = "miDebug";
+            this.miDebug.Text = "De&bug";
+            // 
+            // miAttach
+            // 
+            this.miAttach.Name = "miAttach";
+            this.miAttach.Text = "&Attach";
+            this.miAttach.Click += new EventHandler(this.miAttach_Click);
+            // 
+            // miDetach
+            // 
+            this.miDetach.Name = "miDetach";
+            this.miDetach.Text = "&Detach";
+            this.miDetach.Click += new EventHandler(this.miDetach_Click);
+            // 
+            // miStep
+            // 
+            this.miStep.Name = "miStep";
+            this.miStep.Text = "&Step";
+            this.miStep.Click += new EventHandler(this.miStep_Click);
+            // 
+            // miContinue
+            // 
+            this.miContinue.Name = "miContinue";
+            this.miContinue.Text = "&Continue to breakpoint";
+            this.miContinue.Click += new EventHandler(this.miContinue_Click);
+            // 
+            // miPause
+            // 
+            this.miPause.Name = "miPause";
+            this.miPause.Text = "&Pause";
+            this.miPause.Click += new EventHandler(this.miPause_Click);
+            // 
             // miTools
             // 
             this.miTools.Name = "miTools";
@@ -407,6 +517,7 @@ namespace AnySerialPort
             this.tabControl.Controls.Add(this.tabProperties);
             this.tabControl.Controls.Add(this.tabData);
             this.tabControl.Controls.Add(this.tabLog);
+            this.tabControl.Controls.Add(this.tabScript);
             this.tabControl.Dock = DockStyle.Fill;
             this.tabControl.Name = "tabControl";
             // 
@@ -428,6 +539,13 @@ namespace AnySerialPort
             this.tabLog.Name = "tabLog";
             this.tabLog.Text = "Log";
             // 
+            // tabScript
+            // 
+            this.tabScript.Controls.Add(this.codeEditor);
+            this.tabScript.Controls.Add(this.localsWindow);
+            this.tabScript.Name = "tabScript";
+            this.tabScript.Text = "Script";
+            // 
             // propertyGrid
             // 
             this.propertyGrid.Dock = DockStyle.Fill;
@@ -448,6 +566,17 @@ namespace AnySerialPort
             this.lstLog.Dock = DockStyle.Fill;
             this.lstLog.IntegralHeight = false;
             this.lstLog.Name = "lstLog";
+            // 
+            // codeEditor
+            // 
+            this.codeEditor.Dock = DockStyle.Fill;
+            this.codeEditor.Name = "codeEditor";
+            // 
+            // localsWindow
+            // 
+            this.localsWindow.Dock = DockStyle.Bottom;
+            this.localsWindow.Height = 160;
+            this.localsWindow.Name = "localsWindow";
             // 
             // openFileDialog
             // 

@@ -147,7 +147,8 @@ namespace AnySerialPort.IDE
 			using(ITextWriter writer = new IndentedTextWriter(2)) {
 			
 				debugger.StateMachine.GenerateCode(writer, CodeGenerationCallback);
-				rbCodeEditor.Text = writer.Output;
+				// Commands count a line break as one character; Mono's box keeps "\r\n" as two.
+				rbCodeEditor.Text = writer.Output.Replace("\r\n", "\n");
 			}
 			
 			// Rules are added again below, so the table is cleared to drop those of a previous

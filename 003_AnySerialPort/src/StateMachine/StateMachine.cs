@@ -124,9 +124,18 @@ namespace AnySerialPort.StateMachine
             get { return returnTable; }
         }
 
+        /// <summary>
+        /// Raised on the machine's thread with each command about to run (states, code blocks and
+        /// comments are not pushed); a debugger may hold the thread here.
+        /// </summary>
+        [field: NonSerialized]
+        public event Action<ICommand> CommandPushed;
+
         public void PushCommand(ICommand command)
         {
             cmdStack.Push(command);
+            if (CommandPushed != null)
+                CommandPushed(command);
         }
 
         public void PopCommand()
