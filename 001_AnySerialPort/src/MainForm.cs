@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using AnySerialPort.Common.Controls;
 using AnySerialPort.Common.Controls.OptionsUI;
 using AnySerialPort.Data;
+using AnySerialPort.IDE;
 using AnySerialPort.Log;
 using AnySerialPort.PluginFramework;
 using AnySerialPort.UIComponents;
@@ -14,8 +15,8 @@ using AnySerialPort.UIComponents;
 namespace AnySerialPort
 {
     /// <summary>
-    /// The program's main window: the driver list, the active driver's properties, data history
-    /// and log, menus, tool bar and status bar.
+    /// The program's main window: the driver list, the active driver's properties, data history,
+    /// log, script and variables, menus, tool bar and status bar.
     /// </summary>
     public class MainForm : Form
     {
@@ -33,6 +34,13 @@ namespace AnySerialPort
         private ToolStripMenuItem miDatabase;
         private ToolStripMenuItem miLicence;
         private ToolStripMenuItem miLookupTables;
+        private ToolStripMenuItem miDebug;
+        private ToolStripMenuItem miAttach;
+        private ToolStripMenuItem miDetach;
+        private ToolStripSeparator miDebugSeparator;
+        private ToolStripMenuItem miStep;
+        private ToolStripMenuItem miContinue;
+        private ToolStripMenuItem miPause;
         private ToolStripMenuItem miTools;
         private ToolStripMenuItem miOptions;
         private ToolStrip toolStrip;
@@ -47,14 +55,19 @@ namespace AnySerialPort
         private TabPage tabData;
         private TabPage tabLog;
         private TabPage tabNodes;
+        private TabPage tabScript;
         private PropertyGrid propertyGrid;
         private TextBox txtHistory;
         private ListBox lstLog;
         private NodeGridViewer nodeGridViewer;
+        private CodeEditor codeEditor;
+        private LocalsWindow localsWindow;
         private OpenFileDialog openFileDialog;
         private IContainer components = null;
 
         private readonly List<IPlugin> plugins = new List<IPlugin>();
+        private Debugger debugger;
+        private bool debugging;
 
         public MainForm()
         {
@@ -124,7 +137,21 @@ namespace AnySerialPort
                 lstLog.Items.Add(entry);
             nodeGridViewer.TreeNotation = e.Driver.TreeParserTemplates[Driver.GRIDVIEW_TREEPARSER_TEMPLATENAME];
             nodeGridViewer.ActiveDriver = e.Driver;
+            ShowScript(e.Driver);
             UpdateDriverCommands();
+        }
+
+        /// <summary>
+        /// Shows the driver's script and variables through a new debugger; the one attached to the
+        /// previous driver is detached first, so its script runs on.
+        /// </summary>
+        private void ShowScript(Driver driver)
+        {
+            if (debugging)
+                miDetach_Click(this, EventArgs.Empty);
+            debugger = new Debugger(driver.StateMachine);
+            codeEditor.SetDebugger(debugger);
+            localsWindow.SetDebugger(debugger);
         }
 
         // The driver events come from the port and script threads.
@@ -168,6 +195,8 @@ namespace AnySerialPort
             miStop.Enabled = btnStop.Enabled = running;
             miManualUpload.Enabled = running && driver.IsManualUploadSupported;
             miDatabase.Enabled = miLicence.Enabled = miLookupTables.Enabled = miOptions.Enabled = driver != null;
+            miAttach.Enabled = driver != null && !debugging;
+            miDetach.Enabled = miStep.Enabled = miContinue.Enabled = miPause.Enabled = debugging;
             lblStatus.Text = driver == null ? "Ready" : driver.Description + (running ? " - running" : "");
         }
 
@@ -272,6 +301,41 @@ namespace AnySerialPort
             }
         }
 
+        /// <summary>
+        /// Attaching pauses the script at its next command (its first when the driver is started
+        /// afterwards).
+        /// </summary>
+        private void miAttach_Click(object sender, EventArgs e)
+        {
+            tabControl.SelectedTab = tabScript;
+            debugger.SetSync(0);
+            debugger.Attach();
+            debugging = true;
+            UpdateDriverCommands();
+        }
+
+        private void miDetach_Click(object sender, EventArgs e)
+        {
+            debugger.Detach();
+            debugging = false;
+            UpdateDriverCommands();
+        }
+
+        private void miStep_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(1);
+        }
+
+        private void miContinue_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(2);
+        }
+
+        private void miPause_Click(object sender, EventArgs e)
+        {
+            debugger.SetSync(0);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -298,6 +362,13 @@ namespace AnySerialPort
             this.miDatabase = new ToolStripMenuItem();
             this.miLicence = new ToolStripMenuItem();
             this.miLookupTables = new ToolStripMenuItem();
+            this.miDebug = new ToolStripMenuItem();
+            this.miAttach = new ToolStripMenuItem();
+            this.miDetach = new ToolStripMenuItem();
+            this.miDebugSeparator = new ToolStripSeparator();
+            this.miStep = new ToolStripMenuItem();
+            this.miContinue = new ToolStripMenuItem();
+            this.miPause = new ToolStripMenuItem();
             this.miTools = new ToolStripMenuItem();
             this.miOptions = new ToolStripMenuItem();
             this.toolStrip = new ToolStrip();
@@ -312,10 +383,13 @@ namespace AnySerialPort
             this.tabData = new TabPage();
             this.tabLog = new TabPage();
             this.tabNodes = new TabPage();
+            this.tabScript = new TabPage();
             this.propertyGrid = new PropertyGrid();
             this.txtHistory = new TextBox();
             this.lstLog = new ListBox();
             this.nodeGridViewer = new NodeGridViewer();
+            this.codeEditor = new CodeEditor();
+            this.localsWindow = new LocalsWindow();
             this.openFileDialog = new OpenFileDialog();
             this.menuStrip.SuspendLayout();
             this.toolStrip.SuspendLayout();
@@ -325,7 +399,7 @@ namespace AnySerialPort
             // 
             // menuStrip
             // 
-            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.miFile, this.miDriver, this.miTools });
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.miFile, this.miDriver, this.miDebug, this.miTools });
             this.menuStrip.Name = "menuStrip";
             // 
             // miFile
@@ -398,6 +472,42 @@ namespace AnySerialPort
             this.miLookupTables.Text = "Look&up tables...";
             this.miLookupTables.Click += new EventHandler(this.miLookupTables_Click);
             // 
+            // miDebug
+            // 
+            this.miDebug.DropDownItems.AddRange(new ToolStripItem[] { this.miAttach, this.miDetach, this.miDebugSeparator, this.miStep, this.miContinue, this.miPause });
+            this.miDebug.Name = "miDebug";
+            this.miDebug.Text = "De&bug";
+            // 
+            // miAttach
+            // 
+            this.miAttach.Name = "miAttach";
+            this.miAttach.Text = "&Attach";
+            this.miAttach.Click += new EventHandler(this.miAttach_Click);
+            // 
+            // miDetach
+            // 
+            this.miDetach.Name = "miDetach";
+            this.miDetach.Text = "&Detach";
+            this.miDetach.Click += new EventHandler(this.miDetach_Click);
+            // 
+            // miStep
+            // 
+            this.miStep.Name = "miStep";
+            this.miStep.Text = "&Step";
+            this.miStep.Click += new EventHandler(this.miStep_Click);
+            // 
+            // miContinue
+            // 
+            this.miContinue.Name = "miContinue";
+            this.miContinue.Text = "&Continue to breakpoint";
+            this.miContinue.Click += new EventHandler(this.miContinue_Click);
+            // 
+            // miPause
+            // 
+            this.miPause.Name = "miPause";
+            this.miPause.Text = "&Pause";
+            this.miPause.Click += new EventHandler(this.miPause_Click);
+            // 
             // miTools
             // 
             this.miTools.DropDownItems.AddRange(new ToolStripItem[] { this.miOptions });
@@ -461,6 +571,7 @@ namespace AnySerialPort
             this.tabControl.Controls.Add(this.tabData);
             this.tabControl.Controls.Add(this.tabLog);
             this.tabControl.Controls.Add(this.tabNodes);
+            this.tabControl.Controls.Add(this.tabScript);
             this.tabControl.Dock = DockStyle.Fill;
             this.tabControl.Name = "tabControl";
             // 
@@ -488,6 +599,13 @@ namespace AnySerialPort
             this.tabNodes.Name = "tabNodes";
             this.tabNodes.Text = "Nodes";
             // 
+            // tabScript
+            // 
+            this.tabScript.Controls.Add(this.codeEditor);
+            this.tabScript.Controls.Add(this.localsWindow);
+            this.tabScript.Name = "tabScript";
+            this.tabScript.Text = "Script";
+            // 
             // propertyGrid
             // 
             this.propertyGrid.Dock = DockStyle.Fill;
@@ -513,6 +631,17 @@ namespace AnySerialPort
             // 
             this.nodeGridViewer.Dock = DockStyle.Fill;
             this.nodeGridViewer.Name = "nodeGridViewer";
+            // 
+            // codeEditor
+            // 
+            this.codeEditor.Dock = DockStyle.Fill;
+            this.codeEditor.Name = "codeEditor";
+            // 
+            // localsWindow
+            // 
+            this.localsWindow.Dock = DockStyle.Bottom;
+            this.localsWindow.Height = 160;
+            this.localsWindow.Name = "localsWindow";
             // 
             // openFileDialog
             // 
