@@ -10,6 +10,7 @@ using AnySerialPort.Localization;
 using AnySerialPort.Parsers;
 using AnySerialPort.StateMachine.Commands;
 using Xunit;
+using static AnySerialPort.Tests.MainFormTests;
 
 namespace AnySerialPort.Tests
 {
@@ -23,11 +24,6 @@ namespace AnySerialPort.Tests
                 foreach (Control d in All(c))
                     yield return d;
             }
-        }
-
-        static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
         }
 
         // Runs each step on the next modal dialog that opens: a Windows Forms timer also ticks
@@ -222,7 +218,7 @@ namespace AnySerialPort.Tests
                 Func<string> columns = () => string.Join(",", grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
 
                 driver.Run();
-                Assert.True(SerialDevice.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count > 0; }));
+                Assert.True(WaitFor(() => grid.Rows.Count > 0));
                 driver.Terminate();
                 Assert.Equal("id,v", columns());
 

@@ -9,15 +9,13 @@ using AnySerialPort.Data;
 using AnySerialPort.IDE;
 using AnySerialPort.StateMachine.Commands;
 using Xunit;
+using static AnySerialPort.Tests.MainFormTests;
+using static AnySerialPort.Tests.StateMachineTests;
 
 namespace AnySerialPort.Tests
 {
     public class DebuggerTests
     {
-        static AssignVariableCommand Our(string name, object value) => new AssignVariableCommand("our", name, AssignOperatorType.Assign, value);
-
-        static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
-
         /// <summary>Pumps the UI thread until the condition holds, at most ten seconds.</summary>
         static bool Pump(Func<bool> condition, int milliseconds = 10000)
         {

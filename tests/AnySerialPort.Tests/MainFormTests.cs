@@ -11,7 +11,7 @@ namespace AnySerialPort.Tests
 {
     public class MainFormTests
     {
-        internal static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
+        internal static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
         internal static ToolStripItem MenuItem(ToolStripItemCollection items, string name)
         {
