@@ -123,7 +123,7 @@ namespace AnySerialPort
         {
             e.Driver.DataHandled += driver_DataHandled;
             e.Driver.Logger.EntryWritten += driver_LogEntryWritten;
-            e.Driver.Started += driver_StartedOrStopped;
+            e.Driver.Started += driver_Started;
             e.Driver.Stopped += driver_StartedOrStopped;
             e.Driver.NodeCreated += driver_NodeCreated;
         }
@@ -173,6 +173,15 @@ namespace AnySerialPort
             BeginInvoke(new MethodInvoker(delegate { nodeGridViewer.AddRow((Driver)sender, e.Node); }));
         }
 
+        // Run starts with an empty log and history; the entries it wrote before Started are
+        // still queued for the log view, so the views are emptied before they are added.
+        private void driver_Started(object sender, EventArgs e)
+        {
+            if (sender == indicatorPanel.ActiveDriver)
+                Invoke(new MethodInvoker(delegate { lstLog.Items.Clear(); ShowHistory(); }));
+            driver_StartedOrStopped(sender, e);
+        }
+
         private void driver_StartedOrStopped(object sender, EventArgs e)
         {
             BeginInvoke(new MethodInvoker(UpdateDriverCommands));
@@ -184,6 +193,12 @@ namespace AnySerialPort
             txtHistory.Text = driver == null ? "" : driver.DataHistory;
             txtHistory.SelectionStart = txtHistory.TextLength;
             txtHistory.ScrollToCaret();
+        }
+
+        private void propertyGrid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
+        {
+            indicatorPanel.SelectedIndicator.ShowDescription();
+            UpdateDriverCommands();
         }
 
         private void UpdateDriverCommands()
@@ -610,6 +625,7 @@ namespace AnySerialPort
             // 
             this.propertyGrid.Dock = DockStyle.Fill;
             this.propertyGrid.Name = "propertyGrid";
+            this.propertyGrid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.propertyGrid_PropertyValueChanged);
             // 
             // txtHistory
             // 

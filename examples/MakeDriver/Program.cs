@@ -21,7 +21,7 @@ namespace MakeDriver
             }
 
             Driver driver = new Driver("Loopback example");
-            driver.PortName = args.Length > 1 ? args[1] : "/tmp/ttyDEV";
+            driver.PortName = args.Length > 1 ? args[1] : "/dev/ttyUSB0";
             driver.BaudRate = 9600;
             driver.DataBits = 8;
             driver.Parity = Parity.None;

@@ -92,6 +92,15 @@ namespace AnySerialPort.Tests
             Assert.Equal(converted, te.ConvertValue<string>(Vars()));
         }
 
+        [Fact]
+        public void PlainTextWithAnOperatorIsQuicklyALiteral()
+        {
+            const string sql = "SELECT name FROM items WHERE id = 1";
+            var value = System.Threading.Tasks.Task.Run(() => new TypedExpression(sql).GetValue<object>(Vars()));
+            Assert.True(value.Wait(TimeSpan.FromSeconds(2)));
+            Assert.Equal(sql, value.Result);
+        }
+
         [Theory]
         [InlineData("$nope + 1", "$nope")]
         [InlineData("1 + ", "position 5")]

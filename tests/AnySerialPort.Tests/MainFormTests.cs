@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using AnySerialPort.Log;
 using AnySerialPort.StateMachine.Commands;
 using AnySerialPort.UIComponents;
 using Xunit;
@@ -86,6 +88,57 @@ namespace AnySerialPort.Tests
                 form.Close();
             }
         }
+
+        [Fact]
+        public void RestartShowsOnlyTheNewRunsLogAndHistory()
+        {
+            using (var device = new SerialDevice())
+            using (var form = new MainForm())
+            {
+                string file = SaveDriver(NewDriver(device.Port, S("Main", new WaitCommand(300), new SendDataCommand("PING"), new RecvDataCommand(2))));
+                form.Show();
+                var panel = Find<IndicatorPanel>(form, "indicatorPanel");
+                Driver driver = panel.AddDriver(file);
+                panel.ActiveDriver = driver;
+                var history = Find<TextBox>(form, "txtHistory");
+                var log = Find<ListBox>(form, "lstLog");
+
+                Click(form, "miStart");
+                Assert.True(WaitFor(() => history.Text.Contains("[RECV]")));
+                string firstRun = history.Text;
+                Click(form, "miStop");
+                Assert.True(WaitFor(() => log.Items.Count == driver.Logger.Entries.Count));
+                Click(form, "miStart");
+                Assert.True(WaitFor(() => log.Items.Cast<LogEntry>().SequenceEqual(driver.Logger.Entries)));
+                Assert.DoesNotContain(firstRun, history.Text);
+                Click(form, "miStop");
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void DescriptionEditedInThePropertiesShowsInTheListAndStatusBar()
+        {
+            using (var form = new MainForm())
+            {
+                form.Show();
+                var panel = Find<IndicatorPanel>(form, "indicatorPanel");
+                panel.ActiveDriver = panel.AddDriver(SaveDriver(NewDriver("/dev/null", S("Main"))));
+                GridItem root = Find<PropertyGrid>(form, "propertyGrid").SelectedGridItem;
+                while (root.Parent != null)
+                    root = root.Parent;
+                GridItem description = Items(root).Single(i => i.Label == "Description");
+
+                // what the grid's value box does when the user types a value and presses Enter
+                description.GetType().GetMethod("SetValue").Invoke(description, new object[] { "renamed", null });
+
+                Assert.Equal("renamed", Find<Label>(panel, "label").Text);
+                Assert.Equal("renamed", Find<StatusStrip>(form, "statusStrip").Items["lblStatus"].Text);
+                form.Close();
+            }
+        }
+
+        static IEnumerable<GridItem> Items(GridItem item) => item.GridItems.Cast<GridItem>().SelectMany(i => new[] { i }.Concat(Items(i)));
 
         // A well-formed key for customer 1 and driver 0000, given as both keys: always refused.
         const string WrongKey = "86UMCFB-P8NUMCF-BP8NUMC-FBP8JUM-CFBP8N5";

@@ -59,6 +59,16 @@ namespace AnySerialPort.Tests
         }
 
         [Fact]
+        public void FactoryComboBoxHearsSelections()
+        {
+            int changes = 0;
+            var comboBox = CommandBarFactory.CreateComboBox("Pick", (s, e) => changes++);
+            comboBox.ComboBox.Items.AddRange(new object[] { "a", "b" });
+            comboBox.ComboBox.SelectedIndex = 1;
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void IndexerSetterReplacesStripItem()
         {
             var strip = new ToolStrip();

@@ -107,6 +107,8 @@ namespace AnySerialPort.Tests
                             Our("$copy", "$tmp + $v")),
                         new MatchStringCommand("abc1", "(?<d>[0-9])"),
                         Our("$digit", "$d"),
+                        Our("$z", 41.6),
+                        new AssignVariableCommand("our", "$w", AssignOperatorType.Assign, new ConvertDataTypeCommand("$z", "int")),
                         Our("$done", 1),
                         new JumpStateCommand(idle)),
                     sub, idle);
@@ -122,6 +124,7 @@ namespace AnySerialPort.Tests
                 Assert.Null(Var(driver, "$tmp"));
                 Assert.Equal(7d, Var(driver, "$copy"));
                 Assert.Equal("1", Var(driver, "$digit"));
+                Assert.Equal(42, Var(driver, "$w"));
 
                 // match keeps a live Match between runs; saving must still work
                 string file = Path.GetTempFileName();

@@ -35,11 +35,16 @@ namespace AnySerialPort.UIComponents
                 driver = value;
                 if (driver != null)
                 {
-                    label.Text = driver.Description;
+                    ShowDescription();
                     driver.Started += new EventHandler<EventArgs>(driver_Started);
                     driver.Stopped += new EventHandler<EventArgs>(driver_Stopped);
                 }
             }
+        }
+
+        public void ShowDescription()
+        {
+            label.Text = driver.Description;
         }
 
         /// <summary>

@@ -230,9 +230,9 @@ namespace AnySerialPort.StateMachine
             }
             catch (Exception ex)
             {
-                isRunning = false;
                 driver.Logger.Write(string.Format("State {0}, command {1}: {2}", currentState,
                     cmdStack.Count > 0 ? cmdStack.Peek() : null, ex.Message), LogLevel.Error);
+                isRunning = false;
             }
         }
 

@@ -30,7 +30,7 @@ namespace AnySerialPort.StateMachine
         /// Words separated only by spaces, such as "3 4", have no operator and are not an
         /// expression.
         /// </summary>
-        private static readonly Regex re4 = new Regex(@"^(\s*\w+\s*)+$",
+        private static readonly Regex re4 = new Regex(@"^\s*\w+(?:\s+\w+)*\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// Bare identifiers, meaning ones not preceded by '$'; each one must be a function name
