@@ -90,8 +90,10 @@ namespace AnySerialPort.Common.Controls
 								dataTable.NewRow ();
 
 						// The table column is found by name: after a column drag its index follows the
-						// display order, not the grid's ColumnIndex.
-						dataTable.Rows[e.RowIndex][Columns[e.ColumnIndex].Name] = Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+						// display order, not the grid's ColumnIndex. Mono hides the value typed into
+						// the new-row line from Value until after this event; a copy of the cell has it.
+						DataGridViewCell cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
+						dataTable.Rows[e.RowIndex][Columns[e.ColumnIndex].Name] = cell.OwningRow.IsNewRow ? ((DataGridViewCell)cell.Clone ()).Value : cell.Value;
 				}
 				
 				public void SetDataTable (DataTable dataTable)
@@ -106,6 +108,8 @@ namespace AnySerialPort.Common.Controls
 				/// </summary>
 				void RefreshDataGridView ()
 				{
+						// A current cell in the new-row line would keep the last added row as the new row.
+						CurrentCell = null;
 						Columns.Clear ();
 						
 						if (dataTable.Columns.Count > 0) {

@@ -193,6 +193,49 @@ namespace AnySerialPort.Tests
             File.Delete(export);
         }
 
+        [Fact]
+        public void TypedNewRowReachesTheTableAndAnImportShowsEveryRow()
+        {
+            string csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "g;gram\nt;tonne\nlb;pound\n");
+            Driver driver = StateMachineTests.NewDriver("/dev/null", StateMachineTests.S("Main",
+                new AssignVariableCommand("our", "$u", AssignOperatorType.Assign, new LookupTableCommand("Units", "Code", "kg", "Name"))));
+            var table = new AnySerialPort.Data.DataTable("Units");
+            table.AddColumn("Code");
+            table.AddColumn("Name");
+            driver.LookupTables.Add(table);
+            using (var viewer = new DataTableViewer())
+            {
+                viewer.SetDataSource(driver);
+                viewer.Show();
+                var grid = Find<DataTableGrid>(viewer, "dataTableGrid1");
+                foreach (var typed in new[] { "kg", "kilogram" })
+                {
+                    grid.CurrentCell = grid.Rows[0].Cells[typed == "kg" ? "Code" : "Name"];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = typed;
+                    grid.EndEdit();
+                }
+                Assert.Equal(new object[] { "kg", "kilogram" }, table.Rows.Single().ItemArray);
+
+                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+                using (OnDialogs(
+                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = csv; ClickButton(w, "Open"); },
+                    w => Find<Button>(w, "btnOK").PerformClick(),
+                    w =>
+                    {
+                        var combos = All(w).OfType<ComboBox>().ToList();
+                        combos[0].SelectedItem = "Code";
+                        combos[1].SelectedItem = "Name";
+                        Find<Button>(w, "btnFinish").PerformClick();
+                    }))
+                    ((ToolStripMenuItem)Find<MenuStrip>(viewer, "menuStrip1").Items[0]).DropDownItems["miFileImport"].PerformClick();
+
+                Assert.Equal(new[] { "kg", "g", "t", "lb" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Code"].Value));
+            }
+            File.Delete(csv);
+        }
+
         static void ClickButton(Form dialog, string text)
         {
             All(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
