@@ -96,6 +96,46 @@ namespace AnySerialPort.Tests
             }
         }
 
+        [Fact]
+        public void GutterClickInAScrolledScriptSetsTheBreakpointOnThatLine()
+        {
+            using (var device = new SerialDevice())
+            using (var form = new MainForm())
+            {
+                // "state Main", 38 commands and "end state": 40 lines
+                ICommand[] cmds = Enumerable.Range(1, 38).Select(i => (ICommand)Our("$i", i)).ToArray();
+                Driver driver = NewDriver(device.Port, S("Main", cmds));
+                form.Show();
+                var panel = Find<UIComponents.IndicatorPanel>(form, "indicatorPanel");
+                panel.AddDriver(driver);
+                panel.ActiveDriver = driver;
+                var menu = (ToolStripMenuItem)form.MainMenuStrip.Items["miDebug"];
+                var editor = Find<CodeEditor>(form, "codeEditor");
+                Func<ICommand> current = () => driver.StateMachine.cmdStack.Count > 0 ? driver.StateMachine.cmdStack.Peek() : null;
+                try
+                {
+                    menu.DropDownItems["miAttach"].PerformClick();
+                    driver.Run();
+                    Assert.True(Pump(() => current() == cmds[0] && Sync(editor) == 0));
+
+                    var script = Find<RichTextBox>(editor, "rbCodeEditor");
+                    script.SelectionStart = script.GetFirstCharIndexFromLine(39);
+                    script.ScrollToCaret();
+                    CommandBase line34 = (CommandBase)cmds[32];
+                    int y = script.GetPositionFromCharIndex(script.GetFirstCharIndexFromLine(line34.Line)).Y + 4;
+                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(Find<Panel>(editor, "bpIndicator"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0) });
+
+                    menu.DropDownItems["miContinue"].PerformClick();
+                    Assert.True(Pump(() => current() == line34 && Sync(editor) == 0));
+                }
+                finally
+                {
+                    driver.Terminate();
+                }
+            }
+        }
+
         static int Sync(CodeEditor editor) =>
             ((Debugger)typeof(CodeEditor).GetField("debugger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).CurrentSync;
 
