@@ -28,7 +28,7 @@ namespace AnySerialPort.Tests
 
         // Runs each step on the next modal dialog that opens: a Windows Forms timer also ticks
         // inside a dialog's modal loop.
-        static Timer OnDialogs(params Action<Form>[] steps)
+        internal static Timer OnDialogs(params Action<Form>[] steps)
         {
             var handled = new HashSet<Form>();
             int next = 0;

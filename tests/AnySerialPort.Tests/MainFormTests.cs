@@ -143,23 +143,51 @@ namespace AnySerialPort.Tests
         // A well-formed key for customer 1 and driver 0000, given as both keys: always refused.
         const string WrongKey = "86UMCFB-P8NUMCF-BP8NUMC-FBP8JUM-CFBP8N5";
 
-        [Fact]
-        public void LicenceDialogRefusesWrongKeys()
+        [Theory]
+        [InlineData(WrongKey, WrongKey)]
+        [InlineData("K2345AB-CDEFGH2-3456789-ABCDEFG-HJKLMN7", "3456789-ABCDEFG-HJKLMN7-K2345AB-XYZ2343")] // does not decode
+        public void LicenceDialogRefusesWrongKeys(string actKey, string proKey)
         {
             Driver driver = NewDriver("/dev/null", S("Main"));
-            string actKey = driver.Lic_ActKey;
+            string driverActKey = driver.Lic_ActKey, driverProKey = driver.Lic_ProKey;
             using (var dialog = new ApplyDriverLicence { Driver = driver })
             {
-                string[] groups = WrongKey.Split('-');
+                dialog.Show();
                 for (int i = 1; i <= 5; i++)
                 {
-                    dialog.Controls.Find("txtActKey" + i, true)[0].Text = groups[i - 1];
-                    dialog.Controls.Find("txtProKey" + i, true)[0].Text = groups[i - 1];
+                    dialog.Controls.Find("txtActKey" + i, true)[0].Text = actKey.Split('-')[i - 1];
+                    dialog.Controls.Find("txtProKey" + i, true)[0].Text = proKey.Split('-')[i - 1];
                 }
                 ((Button)dialog.Controls.Find("btnRegister", true)[0]).PerformClick();
             }
-            Assert.Equal(actKey, driver.Lic_ActKey);
-            Assert.False(driver.ApplyDriverLicence(WrongKey, WrongKey));
+            Assert.Equal(driverActKey, driver.Lic_ActKey);
+            Assert.Equal(driverProKey, driver.Lic_ProKey);
+            Assert.False(driver.ApplyDriverLicence(actKey, proKey));
+        }
+
+        [Theory]
+        [InlineData("123")]
+        [InlineData("")]
+        public void LicenceDialogMakesTheActivationKeyForACustomer(string customerID)
+        {
+            Driver driver = NewDriver("/dev/null", S("Main"));
+            using (var dialog = new ApplyDriverLicence { Driver = driver })
+            {
+                dialog.Show();
+                dialog.Controls.Find("txtCID", true)[0].Text = customerID;
+                using (ControlsTests.OnDialogs(w => w.Close()))
+                    ((Button)dialog.Controls.Find("btnGenActKey", true)[0]).PerformClick();
+
+                string key = string.Join("-", Enumerable.Range(1, 5).Select(i => dialog.Controls.Find("txtActKey" + i, true)[0].Text));
+                if (customerID == "")
+                    Assert.Equal("----", key);
+                else
+                {
+                    var info = new Licensing.LicenseManager(key).ActivationKeyInfo;
+                    Assert.Equal(123, info.CustomerID);
+                    Assert.Equal(driver.DriverID, info.DriverID);
+                }
+            }
         }
 
         [Fact]
