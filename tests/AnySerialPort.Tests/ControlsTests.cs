@@ -167,7 +167,7 @@ namespace AnySerialPort.Tests
                 viewer.Show();
                 var file = (ToolStripMenuItem)Find<MenuStrip>(viewer, "menuStrip1").Items[0];
                 using (OnDialogs(
-                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = csv; ClickButton(w, "Open"); },
+                    ChooseFile(csv, "Open"),
                     w => Find<Button>(w, "btnOK").PerformClick(),
                     w =>
                     {
@@ -177,7 +177,7 @@ namespace AnySerialPort.Tests
                         combos[1].SelectedItem = "Price";
                         Find<Button>(w, "btnFinish").PerformClick();
                     },
-                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = export; ClickButton(w, "Save"); }))
+                    ChooseFile(export, "Save")))
                 {
                     file.DropDownItems["miFileImport"].PerformClick();
                     file.DropDownItems["miFileExport"].PerformClick();
@@ -220,7 +220,7 @@ namespace AnySerialPort.Tests
 
                 grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
                 using (OnDialogs(
-                    w => { All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = csv; ClickButton(w, "Open"); },
+                    ChooseFile(csv, "Open"),
                     w => Find<Button>(w, "btnOK").PerformClick(),
                     w =>
                     {
@@ -235,6 +235,13 @@ namespace AnySerialPort.Tests
             }
             File.Delete(csv);
         }
+
+        // Types the file name into a file dialog and presses its Open or Save button.
+        static Action<Form> ChooseFile(string file, string button) => w =>
+        {
+            All(w).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+            ClickButton(w, button);
+        };
 
         static void ClickButton(Form dialog, string text)
         {

@@ -52,10 +52,9 @@ namespace AnySerialPort.Tests
                 Action<string> click = name => menu.DropDownItems[name].PerformClick();
                 var editor = Find<CodeEditor>(form, "codeEditor");
                 ListView locals = Find<ListView>(form, "listView1");
-                Func<ICommand> current = () => driver.StateMachine.cmdStack.Count > 0 ? driver.StateMachine.cmdStack.Peek() : null;
                 Func<string, object> var = name => driver.StateMachine.Context.Lookup(name);
                 // paused: the script view has marked the command and set sync 0 again
-                Func<int, bool> pausedAt = i => Pump(() => current() == cmds[i] && Sync(editor) == 0);
+                Func<int, bool> pausedAt = i => Pump(() => Current(driver) == cmds[i] && Sync(editor) == 0);
                 Assert.Contains("our $a = 1;", editor.Text);
                 try
                 {
@@ -77,9 +76,7 @@ namespace AnySerialPort.Tests
                     Assert.Equal(System.Drawing.Color.Red, a.SubItems[1].ForeColor);
 
                     // a click in the gutter beside $done's line sets the breakpoint there
-                    Panel gutter = Find<Panel>(editor, "bpIndicator");
-                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(gutter, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, ((CommandBase)cmds[4]).Line * 16 + 4, 0) });
+                    ClickGutter(editor, ((CommandBase)cmds[4]).Line * 16 + 4);
                     click("miContinue");
                     Assert.True(pausedAt(4));
                     Settle();
@@ -111,23 +108,21 @@ namespace AnySerialPort.Tests
                 panel.ActiveDriver = driver;
                 var menu = (ToolStripMenuItem)form.MainMenuStrip.Items["miDebug"];
                 var editor = Find<CodeEditor>(form, "codeEditor");
-                Func<ICommand> current = () => driver.StateMachine.cmdStack.Count > 0 ? driver.StateMachine.cmdStack.Peek() : null;
                 try
                 {
                     menu.DropDownItems["miAttach"].PerformClick();
                     driver.Run();
-                    Assert.True(Pump(() => current() == cmds[0] && Sync(editor) == 0));
+                    Assert.True(Pump(() => Current(driver) == cmds[0] && Sync(editor) == 0));
 
                     var script = Find<RichTextBox>(editor, "rbCodeEditor");
                     script.SelectionStart = script.GetFirstCharIndexFromLine(39);
                     script.ScrollToCaret();
                     CommandBase line34 = (CommandBase)cmds[32];
                     int y = script.GetPositionFromCharIndex(script.GetFirstCharIndexFromLine(line34.Line)).Y + 4;
-                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(Find<Panel>(editor, "bpIndicator"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0) });
+                    ClickGutter(editor, y);
 
                     menu.DropDownItems["miContinue"].PerformClick();
-                    Assert.True(Pump(() => current() == line34 && Sync(editor) == 0));
+                    Assert.True(Pump(() => Current(driver) == line34 && Sync(editor) == 0));
                 }
                 finally
                 {
@@ -135,6 +130,13 @@ namespace AnySerialPort.Tests
                 }
             }
         }
+
+        static ICommand Current(Driver driver) => driver.StateMachine.cmdStack.Count > 0 ? driver.StateMachine.cmdStack.Peek() : null;
+
+        // A left click in the script view's gutter at the given height.
+        static void ClickGutter(CodeEditor editor, int y) =>
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Find<Panel>(editor, "bpIndicator"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0) });
 
         static int Sync(CodeEditor editor) =>
             ((Debugger)typeof(CodeEditor).GetField("debugger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).CurrentSync;
