@@ -146,6 +146,7 @@ namespace AnySerialPort.Tests
         [Theory]
         [InlineData(WrongKey, WrongKey)]
         [InlineData("K2345AB-CDEFGH2-3456789-ABCDEFG-HJKLMN7", "3456789-ABCDEFG-HJKLMN7-K2345AB-XYZ2343")] // does not decode
+        [InlineData("K2345AB-CDEFGH2-3456789-ABCDEFG-HJKLMNP", "3456789-ABCDEFG-HJKLMNP-QRSTUVW-XYZ234P")] // last character not a hex digit
         public void LicenceDialogRefusesWrongKeys(string actKey, string proKey)
         {
             Driver driver = NewDriver("/dev/null", S("Main"));
