@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO.Ports;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 
 namespace AnySerialPort
@@ -18,12 +19,12 @@ namespace AnySerialPort
         /// Each queued array is written in one Write call and reported as one Sent event; items
         /// leave in the order Send added them.
         /// </summary>
-        private Queue<byte[]> sendQueue;
+        private Queue<byte[]> sendQueue = new Queue<byte[]>();
         /// <summary>
         /// Each entry holds the text of one read pass, so one reply can arrive split across several
-        /// entries.
+        /// entries. Recv takes them while the receive thread adds more.
         /// </summary>
-        private Queue<string> recvQueue;
+        private ConcurrentQueue<string> recvQueue = new ConcurrentQueue<string>();
 
         private Thread sendThread;
         private Thread recvThread;
@@ -53,15 +54,6 @@ namespace AnySerialPort
         public CommPort(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
             : base(portName, baudRate, parity, dataBits, stopBits)
         {
-            // The workers and queues exist only when this constructor is used; the parameterless
-            // constructor leaves them null, so Open and Send need this one.
-            sendThread = new Thread(ThreadSendProc);
-            sendThread.IsBackground = true; // Application exits even if this thread is running
-            sendQueue = new Queue<byte[]>();
-
-            recvThread = new Thread(ThreadRecvProc);
-            recvThread.IsBackground = true;
-            recvQueue = new Queue<string>();
         }
 
         /// <summary>
@@ -96,14 +88,18 @@ namespace AnySerialPort
         }
 
         /// <summary>
-        /// Hides SerialPort.Open so the workers start together with the port. A Thread can be
-        /// started only once, so opening again after Close throws.
+        /// Hides SerialPort.Open so the workers start together with the port. Each opening makes
+        /// new workers, as a Thread can be started only once.
         /// </summary>
         public new void Open()
         {
             if (!IsOpen)
             {
                 base.Open(); // serialport open
+                sendThread = new Thread(ThreadSendProc);
+                sendThread.IsBackground = true; // Application exits even if this thread is running
+                recvThread = new Thread(ThreadRecvProc);
+                recvThread.IsBackground = true;
                 // The workers loop only while IsOpen is true, so the port must be open before they
                 // start or they exit at once.
                 recvThread.Start();
@@ -202,7 +198,8 @@ namespace AnySerialPort
             Debug.WriteLine("Elapsed time (ms) = " + sw.ElapsedMilliseconds);
 
             // Buffer stays null when nothing arrived, both on timeout and when the port closed.
-            if (recvQueue.Count > 0) e.Buffer = recvQueue.Dequeue();
+            string chunk;
+            if (recvQueue.TryDequeue(out chunk)) e.Buffer = chunk;
 
         }
 

@@ -70,10 +70,10 @@ namespace AnySerialPort
 
             try
             {
-                // First write to a temporary file
+                // First write to a temporary file, so a failing save leaves the target as it was
                 EncryptAndSerialize(obj, tempFile, key);
 
-                EncryptAndSerialize(obj, fileName, key);
+                File.Copy(tempFile, fileName, true);
             }
             catch
             {
@@ -83,6 +83,7 @@ namespace AnySerialPort
             {
                 // Clear out the key we just used
                 key.Clear();
+                File.Delete(tempFile);
             }
         }
     }

@@ -159,10 +159,11 @@ namespace AnySerialPort
             }
             foreach (DataRow row in this.ConversionTable.Rows)
             {
-                string search = row.ItemArray[0].ToString();
-                string replace = row.ItemArray[1].ToString();
-                // String.Replace throws on an empty search string.
-                output = output.Replace(search, replace);
+                string search = Convert.ToString(row.ItemArray[0]);
+                string replace = Convert.ToString(row.ItemArray[1]);
+                // A row with no search text, such as a new one, replaces nothing.
+                if (search.Length > 0)
+                    output = output.Replace(search, replace);
             }
             return this.driver.Encoding.GetBytes(output);
         }

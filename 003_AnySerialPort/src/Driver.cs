@@ -113,7 +113,7 @@ namespace AnySerialPort
             Logger.Clear();
 
             msgQueue = new Queue<Message>();
-            dataHistory = new StringBuilder();
+            ClearHistory();
             ReceivedBytes = 0;
             SentBytes = 0;
 
@@ -165,7 +165,7 @@ namespace AnySerialPort
             // try block above is only logged, so Run returns normally and IsRunning stays false.
             if (commPort != null && commPort.IsOpen)
             {
-                stateMachine.Run();
+                StateMachine.Run();
                 OnStarted();
                 Logger.Write(_T("INSTRUMENT_STARTED"), LogLevel.Information);
             }
@@ -201,7 +201,11 @@ namespace AnySerialPort
 
         public void ClearHistory()
         {
-            dataHistory = new StringBuilder();
+            lock (this)
+            {
+                dataHistory = new StringBuilder();
+                currentHistoryLine = 0;
+            }
         }
 
         public bool ManualUpload(string barcode)
@@ -339,13 +343,14 @@ namespace AnySerialPort
             {
                 lock (msgQueue)
                 {
-                    // Urgent messages go to the front. The queue is rebuilt through a list because
+                    // Urgent messages go to the front. The queue is refilled from a list because
                     // Queue has no insert, so the cost grows with the queue length.
                     if (urgent)
                     {
                         List<Message> queue = new List<Message>(msgQueue);
                         queue.Insert(0, msg);
-                        msgQueue = new Queue<Message>(queue);
+                        msgQueue.Clear();
+                        queue.ForEach(msgQueue.Enqueue);
                     }
                     else
                     {
@@ -396,13 +401,16 @@ namespace AnySerialPort
 
             dataBuffer = DataConverter.GetString(e.Data);
             // Each history line has the form title, time and then the data after a tab, for
-            // example "[RECV] 14:03:22.015\tABC".
-            dataHistory.Append((e.EventType == DataEventType.Received) ? recvTitle : sendTitle);
-            dataHistory.Append(" " + e.DateTime.ToString("HH:mm:ss.fff"));
-            dataHistory.AppendLine("\t" + dataBuffer);
-            currentHistoryLine++;
+            // example "[RECV] 14:03:22.015\tABC". The send and receive threads both write here.
+            lock (this)
+            {
+                dataHistory.Append((e.EventType == DataEventType.Received) ? recvTitle : sendTitle);
+                dataHistory.Append(" " + e.DateTime.ToString("HH:mm:ss.fff"));
+                dataHistory.AppendLine("\t" + dataBuffer);
+                currentHistoryLine++;
 
-            ReduceDataHistory();
+                ReduceDataHistory();
+            }
 
             OnDataHandled(e);
         }
@@ -708,7 +716,10 @@ namespace AnySerialPort
                             dataHistory = new StringBuilder();
                     }
                 }
-                return dataHistory.ToString();
+                lock (this)
+                {
+                    return dataHistory.ToString();
+                }
             }
         }
 

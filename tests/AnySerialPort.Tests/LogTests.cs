@@ -22,6 +22,15 @@ namespace AnySerialPort.Tests
             Assert.Equal(logger.Entries.ToList(), raised);
             Assert.Contains("[Alert] second", raised[1].ToString());
 
+            // an entry written while the log is read does not break the reading
+            using (var entries = logger.Entries.GetEnumerator())
+            {
+                Assert.True(entries.MoveNext());
+                logger.Write("third", LogLevel.Debug);
+                Assert.True(entries.MoveNext());
+                Assert.False(entries.MoveNext());
+            }
+
             logger.Clear();
             Assert.Empty(logger.Entries);
         }

@@ -44,13 +44,17 @@ namespace AnySerialPort.Tests
             File.Delete(Port);
         }
 
-        /// <summary>Waits up to ten seconds for the condition.</summary>
+        /// <summary>
+        /// Waits up to ten seconds for the condition. A condition that reads variables while the
+        /// script binds them may throw; that counts as not yet.
+        /// </summary>
         public static bool WaitFor(Func<bool> condition)
         {
+            Func<bool> met = () => { try { return condition(); } catch (Exception) { return false; } };
             Stopwatch sw = Stopwatch.StartNew();
-            while (!condition() && sw.Elapsed < TimeSpan.FromSeconds(10))
+            while (!met() && sw.Elapsed < TimeSpan.FromSeconds(10))
                 Thread.Sleep(20);
-            return condition();
+            return met();
         }
     }
 }

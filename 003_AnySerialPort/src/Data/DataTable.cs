@@ -206,6 +206,7 @@ namespace AnySerialPort.Data
             lock (this.syncRoot)
             {
                 rows.Add(row);
+                this.OnRowAdded(new DataRowEventArgs(row));
             }
 
             return row;

@@ -30,7 +30,10 @@ namespace AnySerialPort.Log
         /// <returns></returns>
         public int IndexOf(LogEntry item)
         {
-            return this.items.IndexOf(item);
+            lock (this.syncRoot)
+            {
+                return this.items.IndexOf(item);
+            }
         }
 
         /// <summary>
@@ -181,14 +184,15 @@ namespace AnySerialPort.Log
         #region IEnumerable<LogEntry> Members
 
         /// <summary>
-        /// Gets the enumerator.
+        /// Gets the enumerator over a copy taken under the lock, so entries added meanwhile do not
+        /// break the enumeration.
         /// </summary>
         /// <returns></returns>
         public IEnumerator<LogEntry> GetEnumerator()
         {
             lock (this.syncRoot)
             {
-                return this.items.GetEnumerator();
+                return new List<LogEntry>(this.items).GetEnumerator();
             }
         }
 

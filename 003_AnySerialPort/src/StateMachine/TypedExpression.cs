@@ -85,12 +85,13 @@ namespace AnySerialPort.StateMachine
         }
 
         /// <summary>
-        /// Heuristic checks only: "1+2" passes, while "hello", "3 4" and "foo(1)" fail. Passing
-        /// here does not promise the parser will accept the text.
+        /// Heuristic checks only: "1+2" passes, while "hello", "3 4", "foo(1)" and any value that
+        /// is not a string, such as the number 1.5, fail. Passing here does not promise the parser
+        /// will accept the text.
         /// </summary>
         public bool isExpression()
         {
-            string str = value.ToString();
+            string str = value as string;
 
             if (string.IsNullOrEmpty(str)) return false;
             String s = str;

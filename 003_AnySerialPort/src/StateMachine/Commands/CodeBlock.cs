@@ -47,11 +47,8 @@ namespace AnySerialPort.StateMachine.Commands
 				if (sm.ReturnTable.Count > 0 && sm.ReturnTable.Peek().Sender == sm.CurrentState)
 					break;
 				
-				// Do exit scope if state has been changed
+				// Stop here if state has been changed; InnerExecute exits the scope
 				if (sm.CurrentState != startState) {
-					// This exits the scope at once when the state changes; InnerExecute then calls
-					// ExitScope again.
-					sm.ExitScope();
 					break;
 				}
 			}

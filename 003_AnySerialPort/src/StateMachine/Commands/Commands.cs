@@ -269,9 +269,9 @@ namespace AnySerialPort.StateMachine.Commands
             if (!(sender is AssignVariableCommand))
                 return;
 
-            // A new generator is seeded from the clock on each call, so calls in quick succession
-            // can return the same number.
-            Random rnd = new Random();
+            // A new generator is seeded on each call, from a new Guid rather than the clock, so
+            // calls in quick succession differ.
+            Random rnd = new Random(Guid.NewGuid().GetHashCode());
             int r;
             
             if (isSetMin)

@@ -42,8 +42,8 @@ namespace AnySerialPort.StateMachine.Commands
                 {
                     connection.Open();
 
-                    // Only SqlException is logged here; other errors fall through to the outer
-                    // catch.
+                    // A database error while executing is logged with its own message; any other
+                    // failure is left to the state machine.
                     try
                     {
                         using (DbCommand command = factory.CreateCommand())
@@ -61,12 +61,12 @@ namespace AnySerialPort.StateMachine.Commands
                                 sm.ReturnTable.Push(new ReturnTableItem(this, rows));
                         }
                     }
-                    catch (SqlException se)
+                    catch (DbException se)
                     {
                         sm.Driver.Logger.Write(se.Message, LogLevel.Alert);
                     }
                 }
-                catch
+                catch (DbException)
                 {
                     sm.Driver.Logger.Write(Locale.GetString("ERR_UNABLE_TO_CONNECT"), LogLevel.Alert);
                 }

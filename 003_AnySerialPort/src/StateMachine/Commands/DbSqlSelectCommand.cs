@@ -49,8 +49,8 @@ namespace AnySerialPort.StateMachine.Commands
                 {
                     connection.Open();
 
-                    // Only SqlException is logged here; any other failure while querying goes to
-                    // the outer catch and is logged as a connection error.
+                    // A database error while querying is logged with its own message; any other
+                    // failure is left to the state machine.
                     try
                     {
                         using (DbCommand command = factory.CreateCommand())
@@ -87,12 +87,12 @@ namespace AnySerialPort.StateMachine.Commands
                             }
                         }
                     }
-                    catch (SqlException se)
+                    catch (DbException se)
                     {
                         sm.Driver.Logger.Write(se.Message, LogLevel.Alert);
                     }
                 }
-                catch
+                catch (DbException)
                 {
                     sm.Driver.Logger.Write(Locale.GetString("ERR_UNABLE_TO_CONNECT"), LogLevel.Alert);
                 }

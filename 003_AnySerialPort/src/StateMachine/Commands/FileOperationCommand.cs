@@ -24,10 +24,14 @@ namespace AnySerialPort.StateMachine.Commands
         protected override void InnerExecute(object sender, StateMachine sm)
         {
             var file = this.file.ConvertValue<string>(sm.Context);
+            // Each run replaces the stream of the run before.
+            if (handle != null)
+                handle.Dispose();
             // FileMode.Append makes the file if it is missing and places writes at its end.
             handle = File.Open(file, FileMode.Append, FileAccess.Write);
-            // The stream is disposed only when the driver stops; every run of the command adds
-            // another handler and opens another stream.
+            // The stream is disposed when the driver stops; the handler is added once however
+            // often the command runs.
+            sm.Driver.Stopped -= new EventHandler<EventArgs>(Driver_Stopped);
             sm.Driver.Stopped += new EventHandler<EventArgs>(Driver_Stopped);
             sm.ReturnTable.Push(new ReturnTableItem(this, handle));
         }

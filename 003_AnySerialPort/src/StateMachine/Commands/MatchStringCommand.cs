@@ -113,8 +113,8 @@ namespace AnySerialPort.StateMachine.Commands
                 //because the parent is the if-command then we put in the return table a bool element for the if-command
                 if (sender is IfCommand || sender is WhileCommand)
                     sm.ReturnTable.Push(new ReturnTableItem(this, true));
-                if(sender is IfCommand)
-                    //because we are in the if-command so we have to rematch thus we set match equals to null
+                if(!(sender is WhileCommand))
+                    //only a while-command walks on through the matches, anywhere else we have to rematch thus we set match equals to null
                     match = null;
 
 

@@ -49,7 +49,7 @@ namespace AnySerialPort.StateMachine.Commands
             //The expression for the command
             if (sender is AssignVariableCommand)
             {
-                if (_count > 0)
+                if (_count >= 0)
                     sm.ReturnTable.Push(new ReturnTableItem(this, _source.Remove(_startIndex, _count)));
                 else
                     sm.ReturnTable.Push(new ReturnTableItem(this, _source.Remove(_startIndex)));

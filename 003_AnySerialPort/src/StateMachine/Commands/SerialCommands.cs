@@ -28,7 +28,7 @@ namespace AnySerialPort.StateMachine.Commands
 
         protected override void InnerGenerateCode(ITextWriter writer, CodeGenerationEventHandler callback)
         {
-            writer.Write(string.Format(CultureInfo.CurrentCulture, "timeout({0})", this.timeout));
+            writer.Write(string.Format(CultureInfo.InvariantCulture, "timeout({0})", this.timeout));
         }
     }
 
@@ -140,11 +140,11 @@ namespace AnySerialPort.StateMachine.Commands
                 if (this.timeout == 0)
                     writer.Write("recv()");
                 else
-                    writer.Write(string.Format(NumberFormatInfo.CurrentInfo, "recv({0})", this.timeout));
+                    writer.Write(string.Format(NumberFormatInfo.InvariantInfo, "recv({0})", this.timeout));
             }
             else
             {
-                writer.Write(string.Format(NumberFormatInfo.CurrentInfo, "recv({0}", this.timeout));
+                writer.Write(string.Format(NumberFormatInfo.InvariantInfo, "recv({0}", this.timeout));
                 writer.Write(", ");
                 this.timeoutAction.GenerateCode(writer, callback);
                 writer.Write(")");

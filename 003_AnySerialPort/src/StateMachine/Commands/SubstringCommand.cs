@@ -49,7 +49,7 @@ namespace AnySerialPort.StateMachine.Commands
             int _length = length.ConvertValue<int>(sm.Context);
 
             // Extracting substring
-            if (_length > 0)
+            if (_length >= 0)
                 str = _source.Substring(startIndex.ConvertValue<int>(sm.Context), _length);
             else
                 str = _source.Substring(startIndex.ConvertValue<int>(sm.Context));
