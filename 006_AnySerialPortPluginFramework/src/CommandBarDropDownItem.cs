@@ -21,9 +21,9 @@ namespace AnySerialPort.PluginFramework
 
         void item_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            // Creates a new wrapper on every click, so ClickedItem is never the same instance that
-            // sits in Items and cannot be matched by reference.
-            clickedItem = CommandBarItem.CreateItem(e.ClickedItem);
+            // Takes the wrapper that sits in Items at the clicked item's index, so ClickedItem can
+            // be matched by reference.
+            clickedItem = items[((ToolStripDropDownItem)item).DropDownItems.IndexOf(e.ClickedItem)];
             OnItemClicked();
         }
 

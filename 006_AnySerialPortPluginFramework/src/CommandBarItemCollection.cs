@@ -138,12 +138,10 @@ namespace AnySerialPort.PluginFramework
 
         public void AddRange(IEnumerable<ICommandBarItem> collection)
         {
-            // The sequence is enumerated twice, so a lazy or single-use sequence can add different
-            // items on each side.
-            items.AddRange(collection);
-
+            // The sequence is enumerated once, so each item goes to both sides.
             foreach (ICommandBarItem item in collection)
             {
+                items.Add(item);
                 owner.Add((item as CommandBarItem).item);
             }
         }

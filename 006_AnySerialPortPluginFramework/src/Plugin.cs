@@ -28,13 +28,13 @@ namespace AnySerialPort.PluginFramework
         {
             foreach (var type in assembly.GetTypes())
             {
-                // Only the first public concrete type found is created. The name lookup matches
-                // any interface called IPlugin, whatever its namespace, so the cast can fail.
+                // Only the first public concrete type found that implements this IPlugin, not one of
+                // the same name from elsewhere, is created.
                 if (type.IsPublic && !type.IsAbstract)
                 {
-                    var interfaceType = type.GetInterface("IPlugin");
+                    var interfaceType = type.GetInterface(typeof(IPlugin).FullName);
 
-                    if (interfaceType != null)
+                    if (interfaceType == typeof(IPlugin))
                         return (IPlugin)assembly.CreateInstance(type.FullName);
                 }
             }

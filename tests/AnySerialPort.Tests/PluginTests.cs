@@ -81,5 +81,17 @@ namespace AnySerialPort.Tests
             Assert.Equal(new[] { "new", "after" }, strip.Items.Cast<ToolStripItem>().Select(i => i.Text));
             Assert.Equal(2, bar.Items.Count);
         }
+
+        [Fact]
+        public void AddRangeOfLazySequenceAddsTheSameItemsToTheStrip()
+        {
+            var strip = new ToolStrip();
+            var bar = new CommandBar("ToolBar", strip.Items);
+            bar.Items.AddRange(new[] { "a", "b" }.Select(t => (ICommandBarItem)CommandBarFactory.CreateButton(t, null)));
+
+            bar.Items[1].Text = "changed";
+
+            Assert.Equal(new[] { "a", "changed" }, strip.Items.Cast<ToolStripItem>().Select(i => i.Text));
+        }
     }
 }
