@@ -60,12 +60,10 @@ namespace AnySerialPort.Parsers
 						FieldIdentifier fld = (FieldIdentifier)idChild;
 						
 						string val = "";
-						// This advances i past the literal that follows, so the next iteration
-						// does not match that literal a second time.
-						if ((i = i + 1) < arrIdent.Children.Count) {
-							// A field must be followed by a literal; any other kind of identifier
-							// there throws InvalidCastException.
-							LiteralIdentifier litNext = (LiteralIdentifier)arrIdent.Children[i];
+						// A field followed by a literal ends at it; this advances i past the literal,
+						// so the next iteration does not match that literal a second time.
+						if (arrIdent.Children.ElementAtOrDefault(i + 1) is LiteralIdentifier) {
+							LiteralIdentifier litNext = (LiteralIdentifier)arrIdent.Children[i = i + 1];
 							
 							if (!Literal(litNext.Value))
 								return root1;
@@ -79,7 +77,8 @@ namespace AnySerialPort.Parsers
 						}
 						
 						else {
-							// The last field of the template takes the rest of the input; after a
+							// A field with no literal after it (the last one of the template, or one
+							// followed by a field or group) takes the rest of the input; after a
 							// literal that was not found, pos is past the end and the rest is empty.
 							val = src.Substring(Math.Min(st, srcLen));
 							pos += val.Length;

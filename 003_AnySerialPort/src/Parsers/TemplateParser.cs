@@ -75,8 +75,9 @@ namespace AnySerialPort.Parsers
 							ch = '\n';
 							break;
 						case 's':
-						// "\s" and unknown escapes yield the escaped character itself, e.g. "\$"
-						// gives "$".
+							ch = ' ';
+							break;
+						// Unknown escapes yield the escaped character itself, e.g. "\$" gives "$".
 						default:
 							ch = ch2;
 							break;
