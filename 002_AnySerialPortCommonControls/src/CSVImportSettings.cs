@@ -333,6 +333,9 @@ namespace AnySerialPort.Common.Controls
     {
       comboList.Clear();
       NativeMethods.BeginUpdate(panel1.Handle);
+      // The old preview table goes with its combo boxes and labels.
+      foreach (Control old in panel1.Controls.Cast<Control>().ToArray())
+        old.Dispose();
       panel1.Controls.Clear();
       TableLayoutPanel tl = new TableLayoutPanel();
       tl.CellBorderStyle = TableLayoutPanelCellBorderStyle.Single;

@@ -43,11 +43,11 @@ namespace AnySerialPort.Common.Controls
 				void DataTableGrid_KeyDown(object sender, KeyEventArgs e)
 				{
 						// Ctrl+Delete removes the current row from both the table and the grid
-						// after a confirmation whose default button is No.
-						if (e.Control && e.KeyCode == Keys.Delete && CurrentRow != null) {
-								if (MessageBox.Show (_T ("IDQ_DELETE_RECORD"), _T ("ID_CONFIRM"), MessageBoxButtons.YesNo, 
-											MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2, 
-											MessageBoxOptions.DefaultDesktopOnly)
+						// after a confirmation whose default button is No. The new-row line has
+						// no table row and cannot be removed.
+						if (e.Control && e.KeyCode == Keys.Delete && CurrentRow != null && !CurrentRow.IsNewRow) {
+								if (MessageBox.Show (this, _T ("IDQ_DELETE_RECORD"), _T ("ID_CONFIRM"), MessageBoxButtons.YesNo, 
+											MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2)
 										== DialogResult.Yes) {
 											// The table row goes first while CurrentRow.Index
 											// still refers to it.

@@ -34,6 +34,8 @@ namespace AnySerialPort.Common.Controls
 
 				private IIdentifier compiledTreeNotation, userCompiledTemplate;
 
+				private static readonly Font buttonFont = new Font("Courier New", 10, FontStyle.Bold);
+
 				/// <summary>
 				/// One tree per driver, created on its first AddRow; the displayed tree is switched
 				/// when ActiveDriver changes.
@@ -145,7 +147,7 @@ namespace AnySerialPort.Common.Controls
 										// that subtree.
 										if (child.Nodes.Count > 0) {
 												var button = new DataGridViewButtonCell { Value="...", Tag=child };
-												button.Style.Font = new Font("Courier New", 10, FontStyle.Bold);
+												button.Style.Font = buttonFont;
 												row.Cells[child.Name] = button;
 												// Column sizing changes only for columns that hold a
 												// button.
@@ -224,6 +226,7 @@ namespace AnySerialPort.Common.Controls
 								// the current tree.
 								SetRoot(TreeFilter.Filter(tree.Normalize (), userCompiledTemplate));
 						}
+						tt.Dispose();
 				}
 
 				public void AddRow (Driver driver, Node node)
@@ -263,12 +266,14 @@ namespace AnySerialPort.Common.Controls
 						set {
 								_active = value;
 
-								// A driver with no records yet, or null, gets an empty grid.
+								// A driver with no records yet, or null, gets an empty grid and an
+								// empty tree, so Filter shows no other driver's records.
 								if (value != null &&  trees.ContainsKey(value)) {
 										tree = trees[value];
 										SetRoot(TreeFilter.Filter(tree.Normalize (), userCompiledTemplate));
 								}
 								else {
+										tree = new Node("CONTAINER");
 										dataGridView1.Columns.Clear ();
 										dataGridView1.Rows.Clear ();
 								}

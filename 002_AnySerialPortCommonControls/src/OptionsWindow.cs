@@ -107,7 +107,7 @@ namespace AnySerialPort.Common.Controls
         {
             // By default the tree hides its selection highlight when it loses focus, so the
             // selected node is tinted to stay visible. Enter removes the tint.
-            if (treeView1.SelectedNode != null) treeView1.SelectedNode.BackColor = SystemColors.InactiveCaptionText;
+            if (treeView1.SelectedNode != null) treeView1.SelectedNode.BackColor = SystemColors.InactiveCaption;
         }
 
         private void treeView1_Enter(object sender, EventArgs e)

@@ -74,6 +74,33 @@ namespace AnySerialPort.Tests
         }
 
         [Fact]
+        public void CtrlDeleteRemovesTheConfirmedRowButNotTheNewRowLine()
+        {
+            var table = new AnySerialPort.Data.DataTable("T");
+            table.AddColumn("A");
+            foreach (string value in new[] { "x", "y" })
+                table.NewRow()["A"] = value;
+            using (var form = new Form())
+            {
+                var grid = new DataTableGrid();
+                form.Controls.Add(grid);
+                form.Show();
+                grid.SetDataTable(table);
+
+                using (OnDialogs(w => ClickButton(w, "Yes"), w => ClickButton(w, "Yes")))
+                    foreach (int row in new[] { grid.NewRowIndex, 0 })
+                    {
+                        grid.CurrentCell = grid.Rows[row].Cells[0];
+                        typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(grid, new object[] { new KeyEventArgs(Keys.Control | Keys.Delete) });
+                    }
+
+                Assert.Equal(new object[] { "y" }, table.Rows.Select(r => r["A"]));
+                Assert.Equal(new object[] { "y" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["A"].Value));
+            }
+        }
+
+        [Fact]
         public void TypedOtherDelimiterSplitsThePreview()
         {
             using (var settings = new CSVImportSettings { Columns = new[] { "Code", "Price" }, Lines = new[] { "A|1", "B|2" } })
@@ -149,6 +176,12 @@ namespace AnySerialPort.Tests
 
                 var grid = Find<DataGridView>(viewer, "dataGridView1");
                 Assert.Equal("1", grid.Rows.Cast<DataGridViewRow>().Single().Cells["a"].Value);
+
+                // A driver with no records yet has none to filter: a message, and the grid stays empty.
+                viewer.ActiveDriver = new Driver("empty");
+                using (OnDialogs(w => Find<Button>(w, "btnOK").PerformClick(), w => w.Close()))
+                    Find<ToolStrip>(viewer, "toolStrip1").Items["btnFilter"].PerformClick();
+                Assert.Empty(grid.Rows);
             }
         }
 

@@ -114,6 +114,8 @@ namespace AnySerialPort.UIComponents
                 e.Control.Click -= new EventHandler(indicator_Click);
                 e.Control.MouseEnter -= new EventHandler(indicator_MouseEnter);
                 e.Control.MouseLeave -= new EventHandler(indicator_MouseLeave);
+                if (e.Control == selectedIndicator)
+                    selectedIndicator = null;
             }
             base.OnControlRemoved(e);
             Invalidate();
@@ -298,14 +300,17 @@ namespace AnySerialPort.UIComponents
             }
             set 
             {
-                // Only the selection field and the events change here, and no indicator is
-                // recoloured. An unknown driver leaves everything as it was.
+                // As with a click, the previous indicator loses the selection colours. An
+                // unknown driver leaves everything as it was.
                 for (int i = 0; i < Controls.Count; i++)
                 {
                     DriverIndicator indicator = (DriverIndicator)Controls[i];
                     if (indicator.Driver == value)
                     {
+                        if (selectedIndicator != null)
+                            UnSelectIndicator(selectedIndicator);
                         selectedIndicator = indicator;
+                        SelectIndicator(selectedIndicator);
                         OnIndicatorSelected();
                         OnActiveDriverChanged(new DriverEventArgs(indicator.Driver));
                         break;
