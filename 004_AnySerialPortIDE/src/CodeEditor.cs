@@ -156,10 +156,11 @@ namespace AnySerialPort.IDE
 			codeColorTable.Clear();
 			NativeMethods.BeginUpdate(rbCodeEditor.Handle);
 			
+			Font bold = new Font(rbCodeEditor.Font, FontStyle.Bold);
 			CodeColoring(@"^(state)\s+(\w+)",delegate(int i) {
 				switch(i) {
 					case 1: rbCodeEditor.SelectionColor = Color.Blue; break;
-					case 2: rbCodeEditor.SelectionFont = new Font(rbCodeEditor.Font, FontStyle.Bold); break;
+					case 2: rbCodeEditor.SelectionFont = bold; break;
 				}
 			});
 			CodeColoring(@"\b(send)\(",delegate(int i) {
@@ -337,22 +338,24 @@ namespace AnySerialPort.IDE
 		}
 		
 		void DrawBall(CommandBase cmd, Color color) {
-			using (Graphics g = bpIndicator.CreateGraphics()) {
-				Brush brush = new SolidBrush(color);
+			using (Graphics g = bpIndicator.CreateGraphics())
+			using (Brush brush = new SolidBrush(color))
+			using (Pen pen = new Pen(brush)) {
 				int x = 2;
 				// Line offset times the assumed 16-pixel line height gives the row in the gutter,
 				// e.g. line 12 with offset 10 draws at y 32.
 				int y = (cmd.Line - LineOffset) * 16;
 				int w = 14;
 				int h = 14;
-				g.DrawEllipse(new Pen(brush), x, y, w, h);
+				g.DrawEllipse(pen, x, y, w, h);
 				g.FillEllipse(brush, x, y, w, h);
 			}
 		}
 		
 		void DrawArrow(CommandBase cmd, Color color) {
-			using (Graphics g = bpIndicator.CreateGraphics()) {
-				Brush brush = new SolidBrush(color);
+			using (Graphics g = bpIndicator.CreateGraphics())
+			using (Brush brush = new SolidBrush(color))
+			using (Pen pen = new Pen(brush)) {
 				int x = 3;
 				int y = (cmd.Line - LineOffset) * 16 + 5;
 				Point[] arr = new Point[] {
@@ -365,7 +368,7 @@ namespace AnySerialPort.IDE
 					new Point(x,y+4),
 					new Point(x,y)
 				};
-				g.DrawPolygon(new Pen(brush),arr);
+				g.DrawPolygon(pen,arr);
 				g.FillPolygon(brush,arr);
 			}
 		}

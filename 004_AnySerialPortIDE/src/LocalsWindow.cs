@@ -264,6 +264,7 @@ namespace AnySerialPort.IDE
 			TextViewer v = new TextViewer();
 			v.SetVariable(debugger,ctxMenuSelectedStringVariable);
 			v.ShowDialog();
+			v.Dispose();
 		}
 
 		private void cmNodeViewer_Click(object sender, EventArgs e) {
@@ -276,6 +277,7 @@ namespace AnySerialPort.IDE
 			ArrayViewer v = new ArrayViewer();
 			v.SetVariable(debugger,ctxMenuSelectedStringVariable);
 			v.ShowDialog();
+			v.Dispose();
 		}
 	}
 }

@@ -83,6 +83,7 @@ namespace AnySerialPort.Localization
 						keys.Add((string)item.Key);
 					}
 				}
+				reader.Close();
 			}
 		}
 

@@ -95,9 +95,8 @@ namespace AnySerialPort.Localization
 		{
 			string name = GetLocalizedText(component);
 
-			// "(None)" is also passed on as a resource key here, so on Refresh such a component
-			// gets whatever GetString returns for it.
-			if (name != null && name.Length > 0)
+			// "(None)" is no resource key: such a component keeps its caption, as in SetLocalizedText.
+			if (name != null && name.Length > 0 && name != DefaultText)
 			{
 				if (component is Control)
 				{

@@ -194,11 +194,16 @@ namespace AnySerialPort.Tests
         [InlineData(2)]
         public void GotoLinePutsTheCaretAtTheLineStart(int line)
         {
-            using (var form = new Form())
+            using (var form = new MainForm())
             {
-                var editor = new CodeEditor { Text = "state A\n  wait(10);\nend state\n" };
-                form.Controls.Add(editor);
+                // the script view of the active driver: "state Main", two commands, "end state"
+                Driver driver = new Driver("test");
+                driver.StateMachine.States.Add(S("Main", Our("$a", 1), new WaitCommand(10)));
                 form.Show();
+                var panel = Find<UIComponents.IndicatorPanel>(form, "indicatorPanel");
+                panel.AddDriver(driver);
+                panel.ActiveDriver = driver;
+                var editor = Find<CodeEditor>(form, "codeEditor");
                 editor.GotoLine(line);
                 Assert.Equal(line + 1, editor.CurrentLine);
                 Assert.Equal(1, editor.CurrentColumn);

@@ -50,6 +50,12 @@ namespace AnySerialPort.Tests
                 {
                     System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
                 }
+
+                // set back to the none entry: the caption stays through a refresh
+                provider.SetLocalizedText(button, "(None)");
+                button.Text = "mine";
+                provider.EndInit();
+                Assert.Equal("mine", button.Text);
             }
         }
     }
