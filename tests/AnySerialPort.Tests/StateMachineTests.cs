@@ -185,8 +185,8 @@ namespace AnySerialPort.Tests
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                Assert.Equal("state T\r\n  timeout(1.5);\r\n  recv(2.5);\r\nend state\r\n",
-                    Code(NewDriver("x", S("T", new SetTimeoutCommand(1.5), new RecvDataCommand(2.5)))));
+                Assert.Equal("state T\r\n  timeout(1.5);\r\n  recv(2.5);\r\n  our $h = 1.5;\r\nend state\r\n",
+                    Code(NewDriver("x", S("T", new SetTimeoutCommand(1.5), new RecvDataCommand(2.5), Our("$h", 1.5)))));
             }
             finally
             {

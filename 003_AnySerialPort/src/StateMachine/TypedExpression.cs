@@ -219,14 +219,14 @@ namespace AnySerialPort.StateMachine
 
         /// <summary>
         /// Quotes strings, chars and expressions so the code writer outputs them as script
-        /// literals; variables and numbers are written bare.
+        /// literals; variables and numbers are written bare, numbers with a decimal point.
         /// </summary>
         public string TryQuote()
         {
             if ((value is string && !isVariable()) || isExpression() || value is char)
                 return string.Format(CultureInfo.CurrentCulture, "\"{0}\"", value);
 
-            return value.ToString();
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         public override string ToString()
