@@ -95,6 +95,12 @@ namespace AnySerialPort
         {
             if (!IsOpen)
             {
+                // The workers of an earlier opening end once they see the port closed.
+                if (recvThread != null)
+                {
+                    recvThread.Join();
+                    sendThread.Join();
+                }
                 base.Open(); // serialport open
                 sendThread = new Thread(ThreadSendProc);
                 sendThread.IsBackground = true; // Application exits even if this thread is running
