@@ -708,16 +708,10 @@ namespace AnySerialPort
         {
             get
             {
-                if (dataHistory == null)
-                {
-                    lock (this)
-                    {
-                        if (dataHistory == null)
-                            dataHistory = new StringBuilder();
-                    }
-                }
                 lock (this)
                 {
+                    if (dataHistory == null)
+                        dataHistory = new StringBuilder();
                     return dataHistory.ToString();
                 }
             }
