@@ -307,12 +307,7 @@ namespace AnySerialPort.UIComponents
                     DriverIndicator indicator = (DriverIndicator)Controls[i];
                     if (indicator.Driver == value)
                     {
-                        if (selectedIndicator != null)
-                            UnSelectIndicator(selectedIndicator);
-                        selectedIndicator = indicator;
-                        SelectIndicator(selectedIndicator);
-                        OnIndicatorSelected();
-                        OnActiveDriverChanged(new DriverEventArgs(indicator.Driver));
+                        indicator_Click(indicator, EventArgs.Empty);
                         break;
                     }
                 }
