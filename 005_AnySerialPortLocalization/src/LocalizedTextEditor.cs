@@ -91,7 +91,7 @@ namespace AnySerialPort.Localization
 		{
 			// This entry matches LocalizedTextProvider.DefaultText, so choosing it leaves the
 			// caption unchanged.
-			listBox.Items.Add("(None)");
+			listBox.Items.Add(LocalizedTextProvider.DefaultText);
 			int maxWidth = 0;
 			foreach (string key in keys)
 			{
