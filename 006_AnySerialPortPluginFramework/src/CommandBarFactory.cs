@@ -71,8 +71,7 @@ namespace AnySerialPort.PluginFramework
         private static T CreateItem<T>(string type, string text, Image image, EventHandler onClick) where T : ICommandBarItem
         {
             ToolStripItem item = CreateItem(type, text, image, onClick);
-            T t = (T)Activator.CreateInstance(typeof(T), item);
-            return t;
+            return (T)Activator.CreateInstance(typeof(T), item);
         }
 
         public static ICommandBarButton CreateButton(string text, EventHandler onClick)
