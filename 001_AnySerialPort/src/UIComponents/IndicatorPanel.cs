@@ -223,12 +223,12 @@ namespace AnySerialPort.UIComponents
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] arr = (string[])e.Data.GetData(DataFormats.FileDrop);
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
                 // Each file is loaded on its own. A failing file shows a message and the rest
                 // still load.
-                foreach (string file in arr)
+                foreach (string file in files)
                 {
-                    Driver d = AddDriver(file);
+                    AddDriver(file);
                 }
             }
         }
