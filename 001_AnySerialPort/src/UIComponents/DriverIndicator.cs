@@ -10,7 +10,7 @@ namespace AnySerialPort.UIComponents
     /// </summary>
     internal class DriverIndicator : UserControl
     {
-        private const int StoppedImage = 0;
+        internal const int StoppedImage = 0;
         private const int RunningImage = 1;
 
         private PictureBox picture;

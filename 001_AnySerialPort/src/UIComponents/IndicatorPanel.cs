@@ -265,7 +265,7 @@ namespace AnySerialPort.UIComponents
                 di.Parent = this;
 
                 if (!driver.IsRunning)
-                    di.SetImage(0);
+                    di.SetImage(DriverIndicator.StoppedImage);
                     
 
                 this.Controls.Add(di);
