@@ -433,7 +433,7 @@ namespace AnySerialPort.Common.Controls
             combo.SelectedIndexChanged += new EventHandler(cb_SelectedIndexChanged);
           }
         }
-        combo.Items.AddRange(Columns.Except(selectedColumns.Values.Cast<string>()).ToArray());
+        combo.Items.AddRange(Columns.Except(selectedColumns.Values).ToArray());
       }
       // Finish is enabled only when every target field is mapped to exactly one column.
       btnFinish.Enabled = Columns.Count() == selectedColumns.Count;

@@ -86,7 +86,7 @@ namespace AnySerialPort.Common.Controls
                 }
                 match = match.NextMatch();
             }
-            ((IDisposable)writer).Dispose();
+            writer.Dispose();
         }
 
         private void RefreshTreeView()
