@@ -349,7 +349,7 @@ namespace AnySerialPort.Common.Controls
       bool isFirst = true;
       for (int i = 0; i < count; i++)
       {
-        string[] temp = Lines[i].Split(Delimiters);
+        string[] fields = Lines[i].Split(Delimiters);
         for (int j = 0; j < columns.Length; j++)
         {
           if (i == 0)
@@ -366,9 +366,9 @@ namespace AnySerialPort.Common.Controls
             continue;
 
           // Short lines leave cells empty; extra fields past the first line's count are dropped.
-          if (j < temp.Length)
+          if (j < fields.Length)
           {
-            Label lbl = new Label() { Text = temp[j], TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            Label lbl = new Label() { Text = fields[j], TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
             tl.Controls.Add(lbl, j, i + (ExcludeFirstRow ? 0 : 1));
           }
 
