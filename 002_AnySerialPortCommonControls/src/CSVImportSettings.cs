@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using System.Linq;
 namespace AnySerialPort.Common.Controls
 {
   /// <summary>
@@ -349,7 +348,7 @@ namespace AnySerialPort.Common.Controls
       bool isFirst = true;
       for (int i = 0; i < count; i++)
       {
-        string[] temp = Lines[i].Split(Delimiters);
+        string[] fields = Lines[i].Split(Delimiters);
         for (int j = 0; j < columns.Length; j++)
         {
           if (i == 0)
@@ -366,9 +365,9 @@ namespace AnySerialPort.Common.Controls
             continue;
 
           // Short lines leave cells empty; extra fields past the first line's count are dropped.
-          if (j < temp.Length)
+          if (j < fields.Length)
           {
-            Label lbl = new Label() { Text = temp[j], TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            Label lbl = new Label() { Text = fields[j], TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
             tl.Controls.Add(lbl, j, i + (ExcludeFirstRow ? 0 : 1));
           }
 
@@ -433,7 +432,7 @@ namespace AnySerialPort.Common.Controls
             combo.SelectedIndexChanged += new EventHandler(cb_SelectedIndexChanged);
           }
         }
-        combo.Items.AddRange(Columns.Except(selectedColumns.Values.Cast<string>()).ToArray());
+        combo.Items.AddRange(Columns.Except(selectedColumns.Values).ToArray());
       }
       // Finish is enabled only when every target field is mapped to exactly one column.
       btnFinish.Enabled = Columns.Count() == selectedColumns.Count;
