@@ -20,7 +20,7 @@ namespace AnySerialPort.IDE
 		static extern int SetScrollPos(IntPtr hWnd, int nBar, int nPos, bool bRedraw);
 
 		[DllImport("user32.dll")]
-		static extern bool PostMessageA(IntPtr hWnd, int nBar, int wParam, int lParam);
+		static extern bool PostMessageA(IntPtr hWnd, int msg, int wParam, int lParam);
 		
 		[DllImport("user32.dll")]
 		static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam,IntPtr lParam);
