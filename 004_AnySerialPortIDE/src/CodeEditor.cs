@@ -81,7 +81,7 @@ namespace AnySerialPort.IDE
 			this.bpIndicator.Name = "bpIndicator";
 			this.bpIndicator.Size = new System.Drawing.Size(18, 143);
 			this.bpIndicator.TabIndex = 1;
-			this.bpIndicator.MouseClick += new System.Windows.Forms.MouseEventHandler(this.panel3_MouseClick);
+			this.bpIndicator.MouseClick += new System.Windows.Forms.MouseEventHandler(this.bpIndicator_MouseClick);
 			// 
 			// CodeEditor
 			// 
@@ -247,10 +247,10 @@ namespace AnySerialPort.IDE
 		#endregion
 		#region Handle Breakpoints
 
-		private void panel3_MouseClick(object sender, MouseEventArgs e) {
+		private void bpIndicator_MouseClick(object sender, MouseEventArgs e) {
 			
 			if(InvokeRequired) {
-				Invoke(new MouseEventHandler(panel3_MouseClick), sender, e);
+				Invoke(new MouseEventHandler(bpIndicator_MouseClick), sender, e);
 				return;
 			}
 			
