@@ -264,11 +264,11 @@ namespace AnySerialPort.IDE
 				int line = LineOffset + e.Y / 16;
 				// FindLast picks the last command on that line when several share it; states and
 				// comments cannot hold breakpoints.
-				ICommand obj = entryPoints.FindLast(p=>(p as CommandBase).Line == line);
-				if(obj != null && !(obj is State) && !(obj is CodeCommentCommand)) {
-					CommandBase cmd = (CommandBase)obj;
-					if(breakPoints.Contains(obj)) {
-						breakPoints.Remove(obj);
+				ICommand lineCommand = entryPoints.FindLast(p=>(p as CommandBase).Line == line);
+				if(lineCommand != null && !(lineCommand is State) && !(lineCommand is CodeCommentCommand)) {
+					CommandBase cmd = (CommandBase)lineCommand;
+					if(breakPoints.Contains(lineCommand)) {
+						breakPoints.Remove(lineCommand);
 						HighLight(cmd,rbCodeEditor.BackColor, rbCodeEditor.ForeColor);
 						DrawBall(cmd,bpIndicator.BackColor);
 						NativeMethods.BeginUpdate(rbCodeEditor.Handle);
@@ -281,7 +281,7 @@ namespace AnySerialPort.IDE
 						rbCodeEditor.Invalidate();
 					}
 					else {
-						breakPoints.Add(obj);
+						breakPoints.Add(lineCommand);
 						HighLight(cmd,BREAKPOINT_COLOR,Color.White);
 						DrawBall(cmd,BREAKPOINT_COLOR);
 						OnCursorPositionChanged();
