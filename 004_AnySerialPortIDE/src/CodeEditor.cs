@@ -233,10 +233,7 @@ namespace AnySerialPort.IDE
 				for(int i=1;i<m.Groups.Count;i++) {
 					Group g = m.Groups[i];
 					if (g.Success) {
-						int group_index = g.Index;
-						int group_length = g.Length;
-	
-						rbCodeEditor.Select(group_index, group_length);
+						rbCodeEditor.Select(g.Index, g.Length);
 						callback(i);
 					}
 				}
