@@ -146,7 +146,7 @@ namespace AnySerialPort.IDE
 		private ToolStripMenuItem cmNodeViewer;
 		private ContextMenuStrip contextMenuStrip3;
 		private ToolStripMenuItem cmArrayViewer;
-		string ctxMenuSelectedStringVariable;
+		string ctxMenuSelectedVariable;
 		private System.ComponentModel.IContainer components = null;
 		#endregion
 		public void SetDebugger(Debugger debugger) {
@@ -237,23 +237,23 @@ namespace AnySerialPort.IDE
 				string type = lvi.SubItems[2].Text;
 			
 
-				ctxMenuSelectedStringVariable = "";
+				ctxMenuSelectedVariable = "";
 				switch(type)
 				{
 					case "String":
-						ctxMenuSelectedStringVariable = name;
+						ctxMenuSelectedVariable = name;
 						contextMenuStrip1.Show(this.PointToScreen(e.Location));
 						break;
 						
 					case "Node":
-						ctxMenuSelectedStringVariable = name;
+						ctxMenuSelectedVariable = name;
 						contextMenuStrip2.Show(this.PointToScreen(e.Location));
 						break;
 				}
 				// Checked after the switch so array values get the array viewer whatever their
 				// type name.
 				if (debugger.StateMachine.Context.Lookup(name) is Array) {
-					ctxMenuSelectedStringVariable = name;
+					ctxMenuSelectedVariable = name;
 					contextMenuStrip3.Show(this.PointToScreen(e.Location));
 					
 				}
@@ -262,20 +262,20 @@ namespace AnySerialPort.IDE
 		
 		private void cmTextViewer_Click(object sender, EventArgs e) {
 			TextViewer v = new TextViewer();
-			v.SetVariable(debugger,ctxMenuSelectedStringVariable);
+			v.SetVariable(debugger,ctxMenuSelectedVariable);
 			v.ShowDialog();
 			v.Dispose();
 		}
 
 		private void cmNodeViewer_Click(object sender, EventArgs e) {
 			NodeTreeViewer v = new NodeTreeViewer();
-			v.SetVariable(debugger,ctxMenuSelectedStringVariable);
+			v.SetVariable(debugger,ctxMenuSelectedVariable);
 			v.Show();
 		}
 		
 		private void cmArrayViewer_Click(object sender, EventArgs e) {
 			ArrayViewer v = new ArrayViewer();
-			v.SetVariable(debugger,ctxMenuSelectedStringVariable);
+			v.SetVariable(debugger,ctxMenuSelectedVariable);
 			v.ShowDialog();
 			v.Dispose();
 		}
