@@ -431,9 +431,9 @@ namespace AnySerialPort.IDE
 		/// </summary>
 		private int LineOffset {
 			get {
-				int head = NativeMethods.GetVScrollPos(rbCodeEditor.Handle);
-				int offset = head / 16;
-				if(offset * 16 < head)
+				int scrollPos = NativeMethods.GetVScrollPos(rbCodeEditor.Handle);
+				int offset = scrollPos / 16;
+				if(offset * 16 < scrollPos)
 					offset++;
 				return offset;
 			}
