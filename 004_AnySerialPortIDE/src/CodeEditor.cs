@@ -81,7 +81,7 @@ namespace AnySerialPort.IDE
 			this.bpIndicator.Name = "bpIndicator";
 			this.bpIndicator.Size = new System.Drawing.Size(18, 143);
 			this.bpIndicator.TabIndex = 1;
-			this.bpIndicator.MouseClick += new System.Windows.Forms.MouseEventHandler(this.panel3_MouseClick);
+			this.bpIndicator.MouseClick += new System.Windows.Forms.MouseEventHandler(this.bpIndicator_MouseClick);
 			// 
 			// CodeEditor
 			// 
@@ -233,10 +233,7 @@ namespace AnySerialPort.IDE
 				for(int i=1;i<m.Groups.Count;i++) {
 					Group g = m.Groups[i];
 					if (g.Success) {
-						int group_index = g.Index;
-						int group_length = g.Length;
-	
-						rbCodeEditor.Select(group_index, group_length);
+						rbCodeEditor.Select(g.Index, g.Length);
 						callback(i);
 					}
 				}
@@ -247,10 +244,10 @@ namespace AnySerialPort.IDE
 		#endregion
 		#region Handle Breakpoints
 
-		private void panel3_MouseClick(object sender, MouseEventArgs e) {
+		private void bpIndicator_MouseClick(object sender, MouseEventArgs e) {
 			
 			if(InvokeRequired) {
-				Invoke(new MouseEventHandler(panel3_MouseClick), sender, e);
+				Invoke(new MouseEventHandler(bpIndicator_MouseClick), sender, e);
 				return;
 			}
 			
@@ -264,11 +261,11 @@ namespace AnySerialPort.IDE
 				int line = LineOffset + e.Y / 16;
 				// FindLast picks the last command on that line when several share it; states and
 				// comments cannot hold breakpoints.
-				ICommand obj = entryPoints.FindLast(p=>(p as CommandBase).Line == line);
-				if(obj != null && !(obj is State) && !(obj is CodeCommentCommand)) {
-					CommandBase cmd = (CommandBase)obj;
-					if(breakPoints.Contains(obj)) {
-						breakPoints.Remove(obj);
+				ICommand lineCommand = entryPoints.FindLast(p=>(p as CommandBase).Line == line);
+				if(lineCommand != null && !(lineCommand is State) && !(lineCommand is CodeCommentCommand)) {
+					CommandBase cmd = (CommandBase)lineCommand;
+					if(breakPoints.Contains(lineCommand)) {
+						breakPoints.Remove(lineCommand);
 						HighLight(cmd,rbCodeEditor.BackColor, rbCodeEditor.ForeColor);
 						DrawBall(cmd,bpIndicator.BackColor);
 						NativeMethods.BeginUpdate(rbCodeEditor.Handle);
@@ -281,7 +278,7 @@ namespace AnySerialPort.IDE
 						rbCodeEditor.Invalidate();
 					}
 					else {
-						breakPoints.Add(obj);
+						breakPoints.Add(lineCommand);
 						HighLight(cmd,BREAKPOINT_COLOR,Color.White);
 						DrawBall(cmd,BREAKPOINT_COLOR);
 						OnCursorPositionChanged();
@@ -434,9 +431,9 @@ namespace AnySerialPort.IDE
 		/// </summary>
 		private int LineOffset {
 			get {
-				int head = NativeMethods.GetVScrollPos(rbCodeEditor.Handle);
-				int offset = head / 16;
-				if(offset * 16 < head)
+				int scrollPos = NativeMethods.GetVScrollPos(rbCodeEditor.Handle);
+				int offset = scrollPos / 16;
+				if(offset * 16 < scrollPos)
 					offset++;
 				return offset;
 			}
