@@ -59,7 +59,7 @@ namespace AnySerialPort
         /// <summary>
         /// Handle EventHandler<SerialDataEventArgs>
         /// </summary>
-        private EventHandler<SerialDataEventArgs> bc;
+        private EventHandler<SerialDataEventArgs> dataHandled;
 
         /// <summary>
         /// Raised when data has been sent to or received from the port
@@ -69,19 +69,19 @@ namespace AnySerialPort
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                bc += value;
+                dataHandled += value;
             }
 
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                bc -= value;
+                dataHandled -= value;
             }
         }
 
         private void OnDataHandled(SerialDataEventArgs e)
         {
-            EventHandler<SerialDataEventArgs> handler = bc;
+            EventHandler<SerialDataEventArgs> handler = dataHandled;
 
             if (handler != null)
                 handler(this, e);
@@ -246,7 +246,7 @@ namespace AnySerialPort
 
     /// <summary>
     /// This class inherited the System.EventArgs class. It provides a
-    /// conversation context for the CpmmPort object
+    /// conversation context for the CommPort object
     /// </summary>
     public class RecvCommandArgs : EventArgs
     {
@@ -259,18 +259,18 @@ namespace AnySerialPort
         /// <summary>
         /// Declaration of the data that string object to receive
         /// </summary>
-        string bd;
+        string buffer;
         public string Buffer
         {
-            get { return bd; }
-            set { bd = value; }
+            get { return buffer; }
+            set { buffer = value; }
         }
 
-        bool be;
+        bool expired;
         public bool Expired
         {
-            get { return be; }
-            set { be = value; }
+            get { return expired; }
+            set { expired = value; }
         }
 
         public TimeSpan Timeout
