@@ -18,27 +18,27 @@ namespace AnySerialPort.Extensions
 			do
 			{
 				string[] memberNames = path.Split(new char[]{'.'}, 2);
-				string mTypeName = memberNames[0];
+				string segment = memberNames[0];
 				
-				string expName = mTypeName;
-				int px = -1;
+				string memberName = segment;
+				int index = -1;
 				
 				// Test containt array index
-				if (mTypeName.Contains("["))
+				if (segment.Contains("["))
 				{
-					int s = mTypeName.IndexOf('[');
-					int x = mTypeName.IndexOf(']');
+					int open = segment.IndexOf('[');
+					int close = segment.IndexOf(']');
 					
 					// A non-numeric index throws FormatException; a name with no ']' breaks the
 					// Substring length.
-					px = Convert.ToInt32(mTypeName.Substring(s+1, x-s-1));
+					index = Convert.ToInt32(segment.Substring(open+1, close-open-1));
 					
-					expName = mTypeName.Substring(0, s);
+					memberName = segment.Substring(0, open);
 				}
 				
-				Type sType = instance.GetType();
+				Type type = instance.GetType();
 				
-				MemberInfo[] members = sType.GetMember(expName);
+				MemberInfo[] members = type.GetMember(memberName);
 				// An unknown member name gives an empty array, and reading members[0] then throws
 				// IndexOutOfRangeException.
 				MemberInfo currentMember = members[0];
@@ -55,8 +55,8 @@ namespace AnySerialPort.Extensions
 						instance = pInfo.GetValue(instance, null);
 						
 						// Get value of element of list if instance is type of IList
-						if (instance is IList && px > -1)
-							instance = ((IList)instance)[px];
+						if (instance is IList && index > -1)
+							instance = ((IList)instance)[index];
 						
 						break;
 					

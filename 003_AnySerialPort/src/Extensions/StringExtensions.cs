@@ -16,19 +16,19 @@ namespace AnySerialPort.Extensions
 		{
 			string result="";
 			char[] chars = source.ToCharArray();
-			bool t = true;
+			bool capitalizeNext = true;
 			
 			for (int i=0; i<chars.Length; i++)
 			{
-				if (t) {
+				if (capitalizeNext) {
 					result += Char.ToUpper(chars[i], info);
-					t = false;
+					capitalizeNext = false;
 				}
 				
 				else result += Char.ToLower(chars[i], info);
 				
 				if (chars[i] == ' ') {
-					t = true;
+					capitalizeNext = true;
 				}
 			}
 			return result;
