@@ -32,19 +32,19 @@ namespace AnySerialPort.Parsers
 		{
 			ArrayIdentifier arrIdent = (ArrayIdentifier)ident;
 			
-			Node root1 = new Node(arrIdent.Name);
+			Node root = new Node(arrIdent.Name);
 			
 			// The loop stops at the end of input or as soon as a literal fails to match.
 			while (pos < srcLen)
 			{
-				Node node = new Node(root1.Nodes.Count.ToString());
-				root1.Nodes.Add(node);
+				Node node = new Node(root.Nodes.Count.ToString());
+				root.Nodes.Add(node);
 				
-				bool flag = false;
+				bool cutAtParentLiteral = false;
 				
 				for (int i = 0; i < arrIdent.Children.Count; i++)
 				{
-					int st = pos;
+					int start = pos;
 					IIdentifier idChild = arrIdent.Children[i];
 					
 					if (idChild is LiteralIdentifier)
@@ -52,7 +52,7 @@ namespace AnySerialPort.Parsers
 						LiteralIdentifier lit = (LiteralIdentifier)idChild;
 						
 						if (!Literal(lit.Value))
-							return root1;
+							return root;
 					}
 					
 					else if (idChild is FieldIdentifier)
@@ -66,11 +66,11 @@ namespace AnySerialPort.Parsers
 							LiteralIdentifier litNext = (LiteralIdentifier)arrIdent.Children[i = i + 1];
 							
 							if (!Literal(litNext.Value))
-								return root1;
+								return root;
 							
 							// This cuts the field text off before the literal just matched; once
 							// pos has run past the end, only the overrun is subtracted.
-							val = src.Substring(st, pos - st - (pos > srcLen ? pos - srcLen : litNext.Value.Length));
+							val = src.Substring(start, pos - start - (pos > srcLen ? pos - srcLen : litNext.Value.Length));
 							
 							if (val.EndsWith(litNext.Value))
 								val = val.Remove(val.Length - litNext.Value.Length);
@@ -80,7 +80,7 @@ namespace AnySerialPort.Parsers
 							// A field with no literal after it (the last one of the template, or one
 							// followed by a field or group) takes the rest of the input; after a
 							// literal that was not found, pos is past the end and the rest is empty.
-							val = src.Substring(Math.Min(st, srcLen));
+							val = src.Substring(Math.Min(start, srcLen));
 							pos += val.Length;
 						}
 						
@@ -96,37 +96,37 @@ namespace AnySerialPort.Parsers
 								.Where(item => (sender as ArrayIdentifier).Children.IndexOf(item) == (sender as ArrayIdentifier).Children.IndexOf(ident) + 1)
 								.ElementAtOrDefault(0);
 							
-							int mxt = -1;
-							int mxt2 = -1;
+							int prevLiteralIndex = -1;
+							int nextLiteralIndex = -1;
 							
 							if (prev != null && prev is LiteralIdentifier)
 							{
-								mxt = val.IndexOf((prev as LiteralIdentifier).Value);
+								prevLiteralIndex = val.IndexOf((prev as LiteralIdentifier).Value);
 							}
 							
 							if (next != null && next is LiteralIdentifier)
 							{
-								mxt2 = val.IndexOf((next as LiteralIdentifier).Value);
+								nextLiteralIndex = val.IndexOf((next as LiteralIdentifier).Value);
 							}
 							
-							int mx = Math.Min(mxt, mxt2);
+							int cutIndex = Math.Min(prevLiteralIndex, nextLiteralIndex);
 							// This takes the nearest literal found; if only one of them is found,
 							// that one is used.
-							if (mx < 0 && (mxt > -1 || mxt2 > -1))
-								mx = Math.Max(mxt, mxt2);
+							if (cutIndex < 0 && (prevLiteralIndex > -1 || nextLiteralIndex > -1))
+								cutIndex = Math.Max(prevLiteralIndex, nextLiteralIndex);
 							
-							if (mx > -1)
+							if (cutIndex > -1)
 							{
-								val = val.Substring(0, mx);
-								pos = st + mx;
-								flag = true;
+								val = val.Substring(0, cutIndex);
+								pos = start + cutIndex;
+								cutAtParentLiteral = true;
 							}
 						}
 						
 						node.Nodes.Add(new Node(fld.Name, val));
 						
-						if (flag)
-							return root1;
+						if (cutAtParentLiteral)
+							return root;
 					} // ArrayIdentifier
 					
 					else if (idChild is ArrayIdentifier) {
@@ -145,7 +145,7 @@ namespace AnySerialPort.Parsers
 				}
 			}
 			
-			return root1;
+			return root;
 		}
 		
 		public Node Parse()

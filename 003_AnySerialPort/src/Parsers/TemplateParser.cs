@@ -57,8 +57,8 @@ namespace AnySerialPort.Parsers
 				for(int i=0; i < literal.Length; i++) {
 					char ch = literal[i];
 					if(ch == '\\' && i < literal.Length - 1) {
-						char ch2 = literal[++i];
-						switch(ch2) {
+						char escaped = literal[++i];
+						switch(escaped) {
 						case '\\':
 							ch = '\\';
 							break;
@@ -79,7 +79,7 @@ namespace AnySerialPort.Parsers
 							break;
 						// Unknown escapes yield the escaped character itself, e.g. "\$" gives "$".
 						default:
-							ch = ch2;
+							ch = escaped;
 							break;
 						}
 					}
