@@ -33,9 +33,8 @@ namespace AnySerialPort.Data
 			foreach (var row in this)
 			{
 				List<object> items = new List<object>(row.ItemArray);
-				object n = null;
 				// A new column always gets null in every row, at the end.
-				items.Add(n);
+				items.Add(null);
 				
 				row.ItemArray = items.ToArray();
 			}
@@ -70,9 +69,9 @@ namespace AnySerialPort.Data
 				
 				// A move is a remove followed by an insert; a move from 0 to 2 turns [a,b,c] into
 				// [b,c,a].
-				object mv = items[oldIndex];
+				object moved = items[oldIndex];
 				items.RemoveAt(oldIndex);
-				items.Insert(newIndex, mv);
+				items.Insert(newIndex, moved);
 				
 				row.ItemArray = items.ToArray();
 			}
