@@ -23,8 +23,8 @@ namespace AnySerialPort
                         false))
                     {
                         // Deserialize the file into an object
-                        BinaryFormatter b = new BinaryFormatter();
-                        obj = (T)b.Deserialize(gzipStream);
+                        BinaryFormatter formatter = new BinaryFormatter();
+                        obj = (T)formatter.Deserialize(gzipStream);
                     }
                 }
             }
@@ -54,8 +54,8 @@ namespace AnySerialPort
                         cryptStream, CompressionMode.Compress,
                         false))
                     {
-                        BinaryFormatter b = new BinaryFormatter();
-                        b.Serialize(gzipStream, obj);
+                        BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Serialize(gzipStream, obj);
                     }
                 }
             }
