@@ -849,11 +849,11 @@ namespace AnySerialPort
             if (string.IsNullOrEmpty(fileName))
                 throw new ArgumentNullException("fileName");
 
-            Driver.StateMachineSerializer serialized_FSM = new Driver.StateMachineSerializer(this);
-            CustomSerializer.SaveToFile(serialized_FSM, fileName);
+            Driver.StateMachineSerializer serializedFSM = new Driver.StateMachineSerializer(this);
+            CustomSerializer.SaveToFile(serializedFSM, fileName);
 
-            Driver.SettingsSerializer serialized_Settings = new Driver.SettingsSerializer(this);
-            CustomSerializer.SaveToFile(serialized_Settings, Path.ChangeExtension(fileName, SETTINGS_FILE_EXTENSION));
+            Driver.SettingsSerializer serializedSettings = new Driver.SettingsSerializer(this);
+            CustomSerializer.SaveToFile(serializedSettings, Path.ChangeExtension(fileName, SETTINGS_FILE_EXTENSION));
 
             this.fileName = fileName;
         }
