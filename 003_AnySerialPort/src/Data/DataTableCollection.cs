@@ -6,7 +6,7 @@ using System.Linq;
 namespace AnySerialPort.Data
 {
     /// <summary>
-    /// Represents a collection of System.Data.DataTable objects
+    /// Represents a collection of DataTable objects
     /// </summary>
     [Serializable]
     public class DataTableCollection : List<DataTable>
