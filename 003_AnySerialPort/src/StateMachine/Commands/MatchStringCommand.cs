@@ -89,21 +89,21 @@ namespace AnySerialPort.StateMachine.Commands
                 if (target != null)
                     sm.Context.Bind(target, match.Value);
                 //for named group checking
-                string pattern1 = @"\(\?<(?<GROUP>[^>]+)>";
+                string groupNamePattern = @"\(\?<(?<GROUP>[^>]+)>";
                 //check the named groups and take them
-                Match checkianMatch = Regex.Match(_pattern, pattern1);
-                if (checkianMatch.Success)
+                Match groupNameMatch = Regex.Match(_pattern, groupNamePattern);
+                if (groupNameMatch.Success)
                 {  //while we are finding the named groups inside the pattern
-                    while (checkianMatch.Success)
+                    while (groupNameMatch.Success)
                     {
                         //create the variable name string
-                        string variablaname = checkianMatch.Groups["GROUP"].Value;
+                        string variableName = groupNameMatch.Groups["GROUP"].Value;
                         //create the variable value string
-                        string variablavalue = match.Groups[variablaname].Value;
+                        string variableValue = match.Groups[variableName].Value;
                         //bind to the context
-                        sm.Context.Bind(variablaname, variablavalue);
+                        sm.Context.Bind(variableName, variableValue);
                         //we move to the next group inside the regular expression 
-                        checkianMatch = checkianMatch.NextMatch();
+                        groupNameMatch = groupNameMatch.NextMatch();
                     }
                     
                 }
