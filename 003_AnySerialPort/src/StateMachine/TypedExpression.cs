@@ -20,25 +20,25 @@ namespace AnySerialPort.StateMachine
         /// Any character outside operators, parentheses, whitespace, '$', '_', '.' and
         /// alphanumerics rules out an expression.
         /// </summary>
-        private static readonly Regex re1 = new Regex(@"[^-+*/%^|&<>!=()\s$_.a-zA-Z0-9]",
+        private static readonly Regex invalidChars = new Regex(@"[^-+*/%^|&<>!=()\s$_.a-zA-Z0-9]",
         RegexOptions.Compiled);
-        private static readonly Regex re2 = new Regex(@"^[^$a-zA-Z0-9(]",
+        private static readonly Regex badFirstChar = new Regex(@"^[^$a-zA-Z0-9(]",
             RegexOptions.Compiled);
-        private static readonly Regex re3 = new Regex(@"[^a-zA-Z0-9)]$",
+        private static readonly Regex badLastChar = new Regex(@"[^a-zA-Z0-9)]$",
             RegexOptions.Compiled);
         /// <summary>
         /// Words separated only by spaces, such as "3 4", have no operator and are not an
         /// expression.
         /// </summary>
-        private static readonly Regex re4 = new Regex(@"^\s*\w+(?:\s+\w+)*\s*$",
+        private static readonly Regex noOperators = new Regex(@"^\s*\w+(?:\s+\w+)*\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// Bare identifiers, meaning ones not preceded by '$'; each one must be a function name
-        /// allowed by re6.
+        /// allowed by functionNames.
         /// </summary>
-        private static readonly Regex re5 = new Regex(@"\b(?<!\$)([a-zA-Z][a-zA-Z0-9_]*)\b",
+        private static readonly Regex bareIdentifiers = new Regex(@"\b(?<!\$)([a-zA-Z][a-zA-Z0-9_]*)\b",
             RegexOptions.Compiled);
-        private static readonly Regex re6 = new Regex(@"\b(abs|ln|(?:log|exp)(?:2|10)?|(?:arc)?(sin|cos|tan)h?|PI|E)\b",
+        private static readonly Regex functionNames = new Regex(@"\b(abs|ln|(?:log|exp)(?:2|10)?|(?:arc)?(sin|cos|tan)h?|PI|E)\b",
             RegexOptions.Compiled);
 
         /// <summary>
@@ -96,19 +96,19 @@ namespace AnySerialPort.StateMachine
             if (string.IsNullOrEmpty(str)) return false;
             String s = str;
             // quick check for some likely failures using previously compiled regex's
-            if (re1.IsMatch(s))		// invalid chars
+            if (invalidChars.IsMatch(s))		// invalid chars
                 return false;
-            if (re2.IsMatch(s))		// bad 1st char
+            if (badFirstChar.IsMatch(s))		// bad 1st char
                 return false;
-            if (re3.IsMatch(s))		// bad last char
+            if (badLastChar.IsMatch(s))		// bad last char
                 return false;
-            if (re4.IsMatch(s)) 	// Token stream with no operators
+            if (noOperators.IsMatch(s)) 	// Token stream with no operators
                 return false;
 
             // check for recognized function()s
-            foreach (Match m in re5.Matches(s))
+            foreach (Match m in bareIdentifiers.Matches(s))
             {
-                if (!re6.IsMatch(m.Value))
+                if (!functionNames.IsMatch(m.Value))
                     return false;
             }
 
