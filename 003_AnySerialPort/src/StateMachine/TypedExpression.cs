@@ -94,19 +94,18 @@ namespace AnySerialPort.StateMachine
             string str = value as string;
 
             if (string.IsNullOrEmpty(str)) return false;
-            String s = str;
             // quick check for some likely failures using previously compiled regex's
-            if (invalidChars.IsMatch(s))		// invalid chars
+            if (invalidChars.IsMatch(str))		// invalid chars
                 return false;
-            if (badFirstChar.IsMatch(s))		// bad 1st char
+            if (badFirstChar.IsMatch(str))		// bad 1st char
                 return false;
-            if (badLastChar.IsMatch(s))		// bad last char
+            if (badLastChar.IsMatch(str))		// bad last char
                 return false;
-            if (noOperators.IsMatch(s)) 	// Token stream with no operators
+            if (noOperators.IsMatch(str)) 	// Token stream with no operators
                 return false;
 
             // check for recognized function()s
-            foreach (Match m in bareIdentifiers.Matches(s))
+            foreach (Match m in bareIdentifiers.Matches(str))
             {
                 if (!functionNames.IsMatch(m.Value))
                     return false;
@@ -116,7 +115,7 @@ namespace AnySerialPort.StateMachine
             // This also implicitly checks for 2 consecutive values with space(s) between being used as multiplication,
             // which is not allowed unless the * operator is used, for example. But.. "3 -4" which is actually "3 - 4"
             // but missing the "-", will also fail this test.
-            return Regex.IsMatch(s, @"[$\w]+\s*[^\w\s]+\s*[$\w]+");
+            return Regex.IsMatch(str, @"[$\w]+\s*[^\w\s]+\s*[$\w]+");
         }
 
         /// <summary>
