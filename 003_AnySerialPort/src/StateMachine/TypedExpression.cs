@@ -154,9 +154,7 @@ namespace AnySerialPort.StateMachine
         {
             if (isVariable())
             {
-                // The direct cast assumes Bindings is a Dictionary<string, object>; any other type
-                // throws InvalidCastException.
-                if (!((Dictionary<string, object>)context.Bindings).ContainsKey((string)value))
+                if (!context.Bindings.ContainsKey((string)value))
                     throw new ArgumentNullException("value", value + " does not exist in current context");
 
                 object ovalue = context.Lookup((string)value);
@@ -189,7 +187,7 @@ namespace AnySerialPort.StateMachine
         {
             if (isVariable())
             {
-                if (!((Dictionary<string, object>)context.Bindings).ContainsKey((string)value))
+                if (!context.Bindings.ContainsKey((string)value))
                     throw new ArgumentNullException("value", value + " does not exist in current context");
 
                 object ovalue = context.Lookup((string)value);
