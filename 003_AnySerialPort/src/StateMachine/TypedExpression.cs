@@ -134,9 +134,9 @@ namespace AnySerialPort.StateMachine
             {
                 try
                 {
-                    using (ExpressionParser es = new ExpressionParser())
+                    using (ExpressionParser parser = new ExpressionParser())
                     {
-                        Expression ex = es.Parse(value.ToString());
+                        Expression ex = parser.Parse(value.ToString());
                         retval = ex.Evaluate(context) == null;
                     }
                 }
@@ -167,9 +167,9 @@ namespace AnySerialPort.StateMachine
             }
             else if (isExpression())
             {
-                using (ExpressionParser es = new ExpressionParser())
+                using (ExpressionParser parser = new ExpressionParser())
                 {
-                    Expression ex = es.Parse(value.ToString());
+                    Expression ex = parser.Parse(value.ToString());
                     return (T)ex.Evaluate(context);
                 }
             }
@@ -199,9 +199,9 @@ namespace AnySerialPort.StateMachine
             }
             else if (isExpression())
             {
-                using (ExpressionParser es = new ExpressionParser())
+                using (ExpressionParser parser = new ExpressionParser())
                 {
-                    Expression ex = es.Parse(value.ToString());
+                    Expression ex = parser.Parse(value.ToString());
                     var ovalue = ex.Evaluate(context);
 
                     if (ovalue == null)
