@@ -74,8 +74,8 @@ namespace AnySerialPort.StateMachine.Commands
             var file = this.file.ConvertValue<string>(sm.Context);
             if (alltext)
             {
-                string @string = File.ReadAllText(file);
-                sm.ReturnTable.Push(new ReturnTableItem(this, @string));
+                string text = File.ReadAllText(file);
+                sm.ReturnTable.Push(new ReturnTableItem(this, text));
             }
             else
             {

@@ -23,9 +23,9 @@ namespace AnySerialPort.StateMachine.Commands
 			
 			this.args = new TypedExpression[args.Length];
 			
-			for (int e = 0; e < args.Length; e++)
+			for (int i = 0; i < args.Length; i++)
 			{
-				this.args[e] = new TypedExpression(args[e]);
+				this.args[i] = new TypedExpression(args[i]);
 			}
 		}
 

@@ -38,17 +38,17 @@ namespace AnySerialPort.StateMachine.Commands
 		
 		protected override void InnerExecute(object sender, StateMachine sm)
 		{
-			string str1 = source.GetValue<string>(sm.Context);
+			string str = source.GetValue<string>(sm.Context);
 			string result = "";
 			
 			if (isSetDirection) {
 				// Any direction other than Left trims the end, so every non-Left value acts as
 				// Right.
 				if (dir == TextDirection.Left)
-					result = str1.TrimStart();
+					result = str.TrimStart();
 				
-				else result = str1.TrimEnd();
-			} else result = str1.Trim();
+				else result = str.TrimEnd();
+			} else result = str.Trim();
 			
 			// The result is pushed only when an assignment asks for it; run as a plain statement,
 			// the trim has no effect.
