@@ -114,11 +114,11 @@ namespace AnySerialPort.StateMachine.Commands
             else
             {
                 if (op == AssignOperatorType.Add && assigned_val is string)
-                    res = (string)Convert.ChangeType(sm.Context.Lookup(left), typeof(string));
+                    res = Convert.ChangeType(sm.Context.Lookup(left), typeof(string));
                 else
                 {
-                    assigned_val = (double)Convert.ChangeType(assigned_val, typeof(double));
-                    res = (double)Convert.ChangeType(sm.Context.Lookup(left), typeof(double));
+                    assigned_val = Convert.ChangeType(assigned_val, typeof(double));
+                    res = Convert.ChangeType(sm.Context.Lookup(left), typeof(double));
                 }
 
                 switch (op)
