@@ -51,8 +51,8 @@ namespace AnySerialPort.StateMachine.Commands
             sm.Driver.OnNodeCreated(new NodeEventArgs(node));
 
             // Create parser
-            AnySerialPort.Parsers.IIdentifier dp = sm.Driver.TreeParserTemplates[(this.templateName == null) ? "GRIDVIEW" : this.templateName.GetValue<string>(sm.Context)];
-            using (AnySerialPort.Parsers.TreeParser tp = new AnySerialPort.Parsers.TreeParser(node, dp))
+            AnySerialPort.Parsers.IIdentifier template = sm.Driver.TreeParserTemplates[(this.templateName == null) ? "GRIDVIEW" : this.templateName.GetValue<string>(sm.Context)];
+            using (AnySerialPort.Parsers.TreeParser tp = new AnySerialPort.Parsers.TreeParser(node, template))
             {
                 // Parse the tree using this parser
                 sm.ReturnTable.Push(new ReturnTableItem(this, tp.Parse()));
