@@ -20,25 +20,25 @@ namespace AnySerialPort.StateMachine
         /// Any character outside operators, parentheses, whitespace, '$', '_', '.' and
         /// alphanumerics rules out an expression.
         /// </summary>
-        private static readonly Regex re1 = new Regex(@"[^-+*/%^|&<>!=()\s$_.a-zA-Z0-9]",
+        private static readonly Regex invalidChars = new Regex(@"[^-+*/%^|&<>!=()\s$_.a-zA-Z0-9]",
         RegexOptions.Compiled);
-        private static readonly Regex re2 = new Regex(@"^[^$a-zA-Z0-9(]",
+        private static readonly Regex badFirstChar = new Regex(@"^[^$a-zA-Z0-9(]",
             RegexOptions.Compiled);
-        private static readonly Regex re3 = new Regex(@"[^a-zA-Z0-9)]$",
+        private static readonly Regex badLastChar = new Regex(@"[^a-zA-Z0-9)]$",
             RegexOptions.Compiled);
         /// <summary>
         /// Words separated only by spaces, such as "3 4", have no operator and are not an
         /// expression.
         /// </summary>
-        private static readonly Regex re4 = new Regex(@"^\s*\w+(?:\s+\w+)*\s*$",
+        private static readonly Regex noOperators = new Regex(@"^\s*\w+(?:\s+\w+)*\s*$",
             RegexOptions.Compiled);
         /// <summary>
         /// Bare identifiers, meaning ones not preceded by '$'; each one must be a function name
-        /// allowed by re6.
+        /// allowed by functionNames.
         /// </summary>
-        private static readonly Regex re5 = new Regex(@"\b(?<!\$)([a-zA-Z][a-zA-Z0-9_]*)\b",
+        private static readonly Regex bareIdentifiers = new Regex(@"\b(?<!\$)([a-zA-Z][a-zA-Z0-9_]*)\b",
             RegexOptions.Compiled);
-        private static readonly Regex re6 = new Regex(@"\b(abs|ln|(?:log|exp)(?:2|10)?|(?:arc)?(sin|cos|tan)h?|PI|E)\b",
+        private static readonly Regex functionNames = new Regex(@"\b(abs|ln|(?:log|exp)(?:2|10)?|(?:arc)?(sin|cos|tan)h?|PI|E)\b",
             RegexOptions.Compiled);
 
         /// <summary>
@@ -94,21 +94,20 @@ namespace AnySerialPort.StateMachine
             string str = value as string;
 
             if (string.IsNullOrEmpty(str)) return false;
-            String s = str;
             // quick check for some likely failures using previously compiled regex's
-            if (re1.IsMatch(s))		// invalid chars
+            if (invalidChars.IsMatch(str))		// invalid chars
                 return false;
-            if (re2.IsMatch(s))		// bad 1st char
+            if (badFirstChar.IsMatch(str))		// bad 1st char
                 return false;
-            if (re3.IsMatch(s))		// bad last char
+            if (badLastChar.IsMatch(str))		// bad last char
                 return false;
-            if (re4.IsMatch(s)) 	// Token stream with no operators
+            if (noOperators.IsMatch(str)) 	// Token stream with no operators
                 return false;
 
             // check for recognized function()s
-            foreach (Match m in re5.Matches(s))
+            foreach (Match m in bareIdentifiers.Matches(str))
             {
-                if (!re6.IsMatch(m.Value))
+                if (!functionNames.IsMatch(m.Value))
                     return false;
             }
 
@@ -116,7 +115,7 @@ namespace AnySerialPort.StateMachine
             // This also implicitly checks for 2 consecutive values with space(s) between being used as multiplication,
             // which is not allowed unless the * operator is used, for example. But.. "3 -4" which is actually "3 - 4"
             // but missing the "-", will also fail this test.
-            return Regex.IsMatch(s, @"[$\w]+\s*[^\w\s]+\s*[$\w]+");
+            return Regex.IsMatch(str, @"[$\w]+\s*[^\w\s]+\s*[$\w]+");
         }
 
         /// <summary>
@@ -135,9 +134,9 @@ namespace AnySerialPort.StateMachine
             {
                 try
                 {
-                    using (ExpressionParser es = new ExpressionParser())
+                    using (ExpressionParser parser = new ExpressionParser())
                     {
-                        Expression ex = es.Parse(value.ToString());
+                        Expression ex = parser.Parse(value.ToString());
                         retval = ex.Evaluate(context) == null;
                     }
                 }
@@ -155,9 +154,7 @@ namespace AnySerialPort.StateMachine
         {
             if (isVariable())
             {
-                // The direct cast assumes Bindings is a Dictionary<string, object>; any other type
-                // throws InvalidCastException.
-                if (!((Dictionary<string, object>)context.Bindings).ContainsKey((string)value))
+                if (!context.Bindings.ContainsKey((string)value))
                     throw new ArgumentNullException("value", value + " does not exist in current context");
 
                 object ovalue = context.Lookup((string)value);
@@ -170,9 +167,9 @@ namespace AnySerialPort.StateMachine
             }
             else if (isExpression())
             {
-                using (ExpressionParser es = new ExpressionParser())
+                using (ExpressionParser parser = new ExpressionParser())
                 {
-                    Expression ex = es.Parse(value.ToString());
+                    Expression ex = parser.Parse(value.ToString());
                     return (T)ex.Evaluate(context);
                 }
             }
@@ -190,7 +187,7 @@ namespace AnySerialPort.StateMachine
         {
             if (isVariable())
             {
-                if (!((Dictionary<string, object>)context.Bindings).ContainsKey((string)value))
+                if (!context.Bindings.ContainsKey((string)value))
                     throw new ArgumentNullException("value", value + " does not exist in current context");
 
                 object ovalue = context.Lookup((string)value);
@@ -202,9 +199,9 @@ namespace AnySerialPort.StateMachine
             }
             else if (isExpression())
             {
-                using (ExpressionParser es = new ExpressionParser())
+                using (ExpressionParser parser = new ExpressionParser())
                 {
-                    Expression ex = es.Parse(value.ToString());
+                    Expression ex = parser.Parse(value.ToString());
                     var ovalue = ex.Evaluate(context);
 
                     if (ovalue == null)
