@@ -1,6 +1,5 @@
 using AnySerialPort.ExpressionLibrary;
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
