@@ -280,8 +280,8 @@ namespace AnySerialPort.Tests
         [Fact]
         public void LexerTokenisesAScriptLine()
         {
-            var tokens = new Lexer("$x = $x-1; $y = -2; send(\"a b\") // note").Tokens;
-            Assert.Equal(new object[] { "$x", Lexer.Symbol.Equal, "$x", Lexer.Symbol.Sub, 1d, Lexer.Symbol.Semicolon,
+            var tokens = new Lexer("$x = $x-1.5; $y = -2; send(\"a b\") // note").Tokens;
+            Assert.Equal(new object[] { "$x", Lexer.Symbol.Equal, "$x", Lexer.Symbol.Sub, 1.5d, Lexer.Symbol.Semicolon,
                 "$y", Lexer.Symbol.Equal, -2d, Lexer.Symbol.Semicolon, "send", Lexer.Symbol.LParen, "a b", Lexer.Symbol.RParen, Lexer.Symbol.Comment, " note" }, tokens);
         }
     }
